@@ -173,23 +173,4 @@ namespace Obsaza
 		private OleDbConnection _conn = null;
 		public Thread scanThread = null;
 	}
-
-	/// <summary>
-	/// IcmpPacket 的摘要说明。
-	/// </summary>
-    
-	public class IcmpPacket
-	{
-		public byte Type;
-		public byte SubCode;
-		public ushort CheckSum;
-		public ushort Identifier;
-		public ushort SequenceNumber;
-		public byte[] Data;
-
-        public IcmpPacket()
-		{
-			Data = null;
-		}
-	}
 }
