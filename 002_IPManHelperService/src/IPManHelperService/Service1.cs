@@ -130,9 +130,8 @@ namespace IPManHelperService
 				for( int i=0; i<nValidCount; i++ )
 				{
 					string strSql;
-					// A reply time of 0 ms counts as no reply here, since only values above 0 mark
-					// the address alive.
-					if( respArray[i] > 0 )
+					// Ping leaves -1 for no reply; a reply time of 0 ms (the host itself) is a reply.
+					if( respArray[i] >= 0 )
 					{
 						// Only answering addresses get their response count and last response time
 						// updated; pingcount goes up either way.

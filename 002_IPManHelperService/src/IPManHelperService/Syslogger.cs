@@ -203,13 +203,13 @@ namespace IPManHelperService
 				string strLevel = null;
 
 				// 如果有'>'号标识是符合syslog格式的日志
-				for(int i=3; i<6 && i<strRecv.Length; i++ )
+				for(int i=2; i<6 && i<strRecv.Length && strRecv[0] == '<'; i++ )
 				{
 					if( strRecv[i] == '>' )
 					{
-						// The last '>' found in that window wins; the number is taken from after
-						// the first character up to it.
+						// The priority is the digits between '<' and the first '>'.
 						strLevel = strRecv.Substring(1, i-1);
+						break;
 					}
 				}
 
