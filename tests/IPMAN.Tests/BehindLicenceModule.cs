@@ -1,5 +1,5 @@
 using System;
-using System.Configuration;
+using System.Web.Compilation;
 using System.Reflection;
 using System.Web;
 using System.Web.UI;
@@ -9,10 +9,11 @@ namespace IPMAN.Tests
 {
 	/// <summary>
 	/// Test-only module, registered in the test copy's Web.config alone; no licence file is made.
-	/// index.aspx?behind=METHOD runs that event handler of index (btnLogin_Click with ?password=,
-	/// btnLogout_Click, btnChinse_Click, btnEnglish_Click) for this session, and IP.aspx?behind=Page_Load
-	/// renders the tree that IP's own Page_Load fills from the database: only Page_Init, which checks
-	/// the licence, is skipped. index.aspx?session=KEY shows a session value.
+	/// PAGE?behind=METHOD builds the page from its markup and runs its Page_Load and then that event
+	/// handler for this session (index's btnLogin_Click with ?password=, btnLogout_Click, btnChinse_Click,
+	/// btnEnglish_Click); with METHOD Page_Load it renders the form, such as the tree that IP's own
+	/// Page_Load fills from the database. Only Page_Init, which checks the licence, is skipped.
+	/// ?session=KEY shows a session value.
 	/// </summary>
 	public class BehindLicenceModule : IHttpModule
 	{
@@ -27,25 +28,20 @@ namespace IPMAN.Tests
 					context.Response.Write(context.Session[context.Request.QueryString["session"]]);
 					application.CompleteRequest();
 				}
-				else if(method != null && context.Request.Path.EndsWith("/index.aspx"))
+				else if(method != null)
 				{
-					Page page = New("IPMAN.index");
-					Set(page, "txtPassword", new TextBox { Text = context.Request.QueryString["password"] });
-					Set(page, "conn", Activator.CreateInstance(page.GetType().GetField("conn", All).FieldType,
-						"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + context.Server.MapPath(ConfigurationManager.AppSettings["DBFile"])));
-					Call(page, method, method.StartsWith("btnLogin") || method.StartsWith("btnLogout") ? EventArgs.Empty : new ImageClickEventArgs(0, 0));
-				}
-				else if(method == "Page_Load" && context.Request.Path.EndsWith("/IP.aspx"))
-				{
-					Page page = New("IPMAN.IP");
-					Control tree = (Control)Activator.CreateInstance(page.GetType().GetField("subnetTree", All).FieldType);
-					Label output = new Label();
-					Set(page, "subnetTree", tree);
-					Set(page, "output", output);
-					Call(page, method, EventArgs.Empty);
-					HtmlTextWriter writer = new HtmlTextWriter(context.Response.Output);
-					tree.RenderControl(writer);
-					output.RenderControl(writer);
+					// The page as its markup builds it, then Page_Load and the handler, without Page_Init.
+					Page page = (Page)BuildManager.CreateInstanceFromVirtualPath(context.Request.Path, typeof(Page));
+					typeof(Page).GetMethod("SetContext", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, new object[] { context });
+					Call(page, "FrameworkInitialize");
+					if(context.Request.QueryString["password"] != null)
+						((TextBox)page.FindControl("txtPassword")).Text = context.Request.QueryString["password"];
+					Call(page, "Page_Load", null, EventArgs.Empty);
+					if(method != "Page_Load")
+						Call(page, method, null, method.StartsWith("btnLog") ? EventArgs.Empty : new ImageClickEventArgs(0, 0));
+					else
+						foreach(Control control in page.FindControl("form1").Controls)
+							control.RenderControl(new HtmlTextWriter(context.Response.Output));
 					application.CompleteRequest();
 				}
 			};
@@ -53,21 +49,12 @@ namespace IPMAN.Tests
 
 		public void Dispose() { }
 
-		const BindingFlags All = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-
-		static Page New(string type)
+		static void Call(Page page, string method, params object[] arguments)
 		{
-			return (Page)Activator.CreateInstance(Type.GetType(type + ", IPMAN"));
-		}
-
-		static void Set(Page page, string field, object value)
-		{
-			page.GetType().GetField(field, All).SetValue(page, value);
-		}
-
-		static void Call(Page page, string method, EventArgs e)
-		{
-			page.GetType().GetMethod(method, All).Invoke(page, new object[] { null, e });
+			Type type = page.GetType();
+			while(type.GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) == null)
+				type = type.BaseType;
+			type.GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Invoke(page, arguments);
 		}
 	}
 }

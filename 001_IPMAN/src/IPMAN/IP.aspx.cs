@@ -116,7 +116,7 @@ namespace IPMAN
 					tnAddSubnet.Text=strAddSubnet;
 					tnAddSubnet.ImageUrl="images/add.gif";		
 					tnAddSubnet.Expanded=true;
-					tnAddSubnet.NavigateUrl="addrootsubnet.aspx";
+					tnAddSubnet.NavigateUrl="AddRootSubnet.aspx";
 					tnAddSubnet.Target="right";
 					root.Nodes.Add(tnAddSubnet);
 
