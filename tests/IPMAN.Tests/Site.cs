@@ -172,7 +172,7 @@ namespace IPMAN.Tests
 				fields[name] = Attr(input.Value, "value") ?? (type == "checkbox" ? "on" : "");
 			}
 			foreach(Match select in Regex.Matches(Html, "<select[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</select>", RegexOptions.Singleline))
-				fields[select.Groups[1].Value] = Selected(select.Groups[2].Value);
+				if(Selected(select.Groups[2].Value) != null) fields[select.Groups[1].Value] = Selected(select.Groups[2].Value);
 			for(int i = 0; i + 1 < changes.Length; i += 2)
 				fields[changes[i]] = changes[i + 1];
 			if(button != null)
