@@ -23,6 +23,8 @@ namespace IPMAN.Tests
 			Assert.Equal("4", b.Value("labSubnetNumber"));
 			Assert.Equal("64", b.Value("labIpNumberPerSubnet"));
 			Assert.Contains("<td>3</td><td>127.11.3.192</td><td>127.11.3.255</td>", b.Html.Replace("\n", "").Replace("\t", ""));
+			b.Post("ddlNetMask", "ddlNetMask", "25");
+			Assert.Equal("127.11.3.127", b.Value("labEndIp"));
 			b.Post("btnCompute", "txtIp", "127.11.3.999");
 			Assert.Equal("", b.Value("labStartIp"));
 			Assert.Empty(b.Options("ddlSubnetMask"));

@@ -9,7 +9,7 @@
 <td><asp:TextBox id="txtIp" runat="server" />
 <asp:RegularExpressionValidator id="validatorIp" runat="server" ControlToValidate="txtIp" ValidationExpression="((25[0-5]|2[0-4]\d|1?\d?\d)\.){3}(25[0-5]|2[0-4]\d|1?\d?\d)" ErrorMessage="Invalid address" /></td></tr>
 <tr><td><asp:Label id="labSSubnetMask" runat="server">Subnet Mask:</asp:Label></td>
-<td><asp:DropDownList id="ddlNetMask" runat="server">
+<td><asp:DropDownList id="ddlNetMask" runat="server" AutoPostBack="true">
 <asp:ListItem Value="8">8 (255.0.0.0)</asp:ListItem>
 <asp:ListItem Value="9">9 (255.128.0.0)</asp:ListItem>
 <asp:ListItem Value="10">10 (255.192.0.0)</asp:ListItem>

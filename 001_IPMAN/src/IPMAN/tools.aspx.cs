@@ -84,6 +84,7 @@ namespace IPMAN
 		{    
 			this.btnCompute.Click += new System.EventHandler(this.btnCompute_Click);
 			this.btnGetSubnets.Click += new System.EventHandler(this.btnGetSubnets_Click);
+			this.ddlNetMask.SelectedIndexChanged += new System.EventHandler(this.ddlNetMask_SelectedIndexChanged);
 			this.Load += new System.EventHandler(this.Page_Load);
 			this.Init += new System.EventHandler(this.Page_Init);
 
