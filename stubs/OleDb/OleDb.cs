@@ -6,7 +6,6 @@
 namespace System.Data.OleDb
 {
 	using System.Collections;
-	using System.Globalization;
 	using System.Text.RegularExpressions;
 	using Mono.Data.Sqlite;
 
