@@ -3,6 +3,6 @@
 # has only the loopback interface, so every address they reach, and the host name, is 127.0.0.1.
 set -e
 cd "$(dirname "$0")/.."
-dotnet build -nologo -v q tests/IPMAN.Tests/IPMAN.Tests.csproj
+dotnet build --disable-build-servers -nologo -v q tests/IPMAN.Tests/IPMAN.Tests.csproj
 export MONO_IOMAP=all
 unshare -n bash -c 'ip link set lo up && dotnet test --no-build -nologo tests/IPMAN.Tests/IPMAN.Tests.csproj "$@"' -- "$@"
