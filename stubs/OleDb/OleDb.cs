@@ -46,11 +46,11 @@ namespace System.Data.OleDb
 
 	public class OleDbParameter
 	{
-		public string ParameterName;
 		public object Value;
 
-		public OleDbParameter(string name, object value) { ParameterName = name; Value = value; }
-		public OleDbParameter(string name, OleDbType type) { ParameterName = name; }
+		// Parameters bind by their order, so the name is not kept.
+		public OleDbParameter(string name, object value) { Value = value; }
+		public OleDbParameter(string name, OleDbType type) { }
 	}
 
 	public class OleDbParameterCollection
@@ -111,9 +111,9 @@ namespace System.Data.OleDb
 
 		public OleDbDataReader ExecuteReader()
 		{
-			DataTable table = new DataTable();
-			new OleDbDataAdapter(this).Fill(table);
-			return new OleDbDataReader(table);
+			DataSet rows = new DataSet();
+			new OleDbDataAdapter(this).Fill(rows, "rows");
+			return new OleDbDataReader(rows.Tables["rows"]);
 		}
 	}
 
@@ -139,12 +139,6 @@ namespace System.Data.OleDb
 		public int Fill(DataSet dataSet, string srcTable)
 		{
 			try { return new SqliteDataAdapter(SelectCommand.Build()).Fill(dataSet, srcTable); }
-			catch(SqliteException e) { throw new OleDbException(e.Message, e); }
-		}
-
-		internal int Fill(DataTable table)
-		{
-			try { return new SqliteDataAdapter(SelectCommand.Build()).Fill(table); }
 			catch(SqliteException e) { throw new OleDbException(e.Message, e); }
 		}
 	}
