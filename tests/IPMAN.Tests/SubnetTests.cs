@@ -25,6 +25,13 @@ namespace IPMAN.Tests
 			return b;
 		}
 
+		static Browser Edit(long id)
+		{
+			Browser b = Admin();
+			b.Get("subnet_edit.aspx?id=" + id);
+			return b;
+		}
+
 		[Fact]
 		public void TreeListsNetworksRecursivelyBehindLicenceAndRefusesWithout()
 		{
@@ -115,8 +122,7 @@ namespace IPMAN.Tests
 		public void EditDescription()
 		{
 			long id = Subnet(0, "127.6.0.0", "127.6.0.255", 24, "old text");
-			Browser b = Admin();
-			b.Get("subnet_edit.aspx?id=" + id);
+			Browser b = Edit(id);
 			Assert.Equal("old text", b.Value("txtDescription"));
 			b.Post("btnUpdate", "txtDescription", "new text");
 			Assert.Equal("new text", site.Scalar("select description from subnet where id=" + id));
@@ -126,8 +132,7 @@ namespace IPMAN.Tests
 		public void SplitByMaskThenDeleteTheChildren()
 		{
 			long id = Subnet(0, "127.7.0.0", "127.7.0.255", 24, "split by mask");
-			Browser b = Admin();
-			b.Get("subnet_edit.aspx?id=" + id);
+			Browser b = Edit(id);
 			b.Post("btnGenForm", "ddlMask", "26");
 			Assert.Equal("4", b.Value("labSubnetNumber"));
 			Assert.Equal("127.7.0.192", b.Value("txtStartIp4"));
@@ -145,8 +150,7 @@ namespace IPMAN.Tests
 		public void SplitByNumberOfSubnets()
 		{
 			long id = Subnet(0, "127.8.0.0", "127.8.0.255", 24, "split by number");
-			Browser b = Admin();
-			b.Get("subnet_edit.aspx?id=" + id);
+			Browser b = Edit(id);
 			b.Post("lisMethod", "lisMethod", "1");
 			Assert.Contains("ddlChildNetNumber", b.Html);
 			b.Post("btnGenForm", "ddlChildNetNumber", "2");
@@ -161,8 +165,7 @@ namespace IPMAN.Tests
 		{
 			long id = Subnet(0, "127.9.0.0", "127.9.0.255", 24, "to delete");
 			site.Exec("insert into ipinfo (ip,state) values(" + IpAddr.dotIp2intIp("127.9.0.5") + ",1)");
-			Browser b = Admin();
-			b.Get("subnet_edit.aspx?id=" + id);
+			Browser b = Edit(id);
 			b.Post("btnDelRootNet");
 			Assert.EndsWith("subnet_edit_delover.htm", b.Location);
 			Assert.Equal(0L, site.Scalar("select count(*) from subnet where id=" + id));
@@ -175,8 +178,7 @@ namespace IPMAN.Tests
 		{
 			long id = Subnet(0, "127.0.0.0", "127.0.0.7", 29, "loopback");
 			site.Exec("insert into ipinfo (ip,state) values(" + IpAddr.dotIp2intIp("127.0.0.3") + ",0)");
-			Browser b = Admin();
-			b.Get("subnet_edit.aspx?id=" + id);
+			Browser b = Edit(id);
 			b.Post("btnScan");
 			Assert.Equal((byte)1, site.Scalar("select state from ipinfo where ip=" + IpAddr.dotIp2intIp("127.0.0.3")));
 			Assert.Equal(1L, site.Scalar("select count(*) from ipinfo where ip between " + IpAddr.dotIp2intIp("127.0.0.0") + " and " + IpAddr.dotIp2intIp("127.0.0.7")));
