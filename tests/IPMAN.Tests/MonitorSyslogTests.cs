@@ -14,7 +14,7 @@ namespace IPMAN.Tests
 		[Fact]
 		public void MonitorListWithoutLoginHasNoAdminParts()
 		{
-			site.Exec("insert into IpMonitor (ip,description,state,pingcount,responsecount) values(" + IpAddr.dotIp2intIp("127.12.0.9") + ",'watched',1,4,3)");
+			site.Exec("insert into IpMonitor (ip,description,state,pingcount,responsecount) values(?,?,?,?,?)", IpAddr.dotIp2intIp("127.12.0.9"), "watched", 1, 4, 3);
 			Browser b = new Browser();
 			b.Get("ipmonitor.aspx");
 			Assert.Contains("<td><font color=black>■</font></td><td>127.12.0.9</td><td>watched</td><td>4</td><td>3</td>", b.Html);
@@ -26,25 +26,28 @@ namespace IPMAN.Tests
 		[Fact]
 		public void AdminAddsDeletesAndResetsMonitoredAddresses()
 		{
-			Browser b = new Browser();
+			// A browser that runs scripts gets the validators' client script: Delete must post with the add form empty.
+			Browser b = new Browser(userAgent: "Mozilla/5.0 (X11; Linux x86_64; rv:128.0) Gecko/20100101 Firefox/128.0");
 			b.Login();
 			b.Get("ipmonitor.aspx");
 			b.Post("btnAdd", "txtIp", "127.12.0.1", "txtDescription", "first");
 			b.Post("btnAdd", "txtIp", "127.12.0.2", "txtDescription", "second");
-			Assert.Equal(1L, site.Scalar("select count(*) from IpMonitor where description='first' and ip=" + IpAddr.dotIp2intIp("127.12.0.1")));
+			Assert.Equal(1L, site.Scalar("select count(*) from IpMonitor where description=? and ip=?", "first", IpAddr.dotIp2intIp("127.12.0.1")));
 			string delete = Regex.Match(b.Html, "<td>127.12.0.1</td>.*?name=\"([^\"]*)\" value=\"Delete\"", RegexOptions.Singleline).Groups[1].Value;
+			Assert.Matches("<input[^>]*name=\"btnAdd\"[^>]*onclick=\"WebForm_DoPostback", b.Html);
+			Assert.DoesNotMatch("<input[^>]*value=\"Delete\"[^>]*onclick", b.Html);
 			b.Post(delete);
-			Assert.Equal(0L, site.Scalar("select count(*) from IpMonitor where description='first'"));
+			Assert.Equal(0L, site.Scalar("select count(*) from IpMonitor where description=?", "first"));
 			Assert.Contains("<td>127.12.0.2</td>", b.Html);
-			site.Exec("update IpMonitor set state=1,pingcount=7,responsecount=5,lastresponse=datetime('now') where description='second'");
+			site.Exec("update IpMonitor set state=1,pingcount=7,responsecount=5,lastresponse=datetime('now') where description=?", "second");
 			b.Post("btnReset");
-			Assert.Equal(1L, site.Scalar("select count(*) from IpMonitor where state=0 and pingcount=0 and responsecount=0 and lastresponse is null and description='second'"));
+			Assert.Equal(1L, site.Scalar("select count(*) from IpMonitor where state=0 and pingcount=0 and responsecount=0 and lastresponse is null and description=?", "second"));
 		}
 
 		void Log(string ago, string source, int facility, int level, string message)
 		{
-			site.Exec("insert into LogData (recvtime,source,facility,level,message) values(datetime('now','localtime','" + ago + "'),'"
-				+ source + "'," + facility + "," + level + ",'" + message + "')");
+			site.Exec("insert into LogData (recvtime,source,facility,level,message) values(datetime('now','localtime',?),?,?,?,?)",
+				ago, source, facility, level, message);
 		}
 
 		void Order(Browser b, params string[] messages)
@@ -88,8 +91,8 @@ namespace IPMAN.Tests
 			b.Login();
 			b.Get("syslog.aspx");
 			b.Post("btnClearData", "ddlDay", "7");
-			Assert.Equal(0L, site.Scalar("select count(*) from LogData where message='old message'"));
-			Assert.Equal(1L, site.Scalar("select count(*) from LogData where message='recent message'"));
+			Assert.Equal(0L, site.Scalar("select count(*) from LogData where message=?", "old message"));
+			Assert.Equal(1L, site.Scalar("select count(*) from LogData where message=?", "recent message"));
 			Assert.DoesNotContain("old message", b.Html);
 		}
 	}

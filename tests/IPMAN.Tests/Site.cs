@@ -67,8 +67,8 @@ namespace IPMAN.Tests
 
 		public string DbFile { get { return Path.Combine(Dir, "db/ipman.db"); } }
 
-		public object Scalar(string sql) { return Db.Scalar(DbFile, sql); }
-		public void Exec(string sql) { Db.Scalar(DbFile, sql); }
+		public object Scalar(string sql, params object[] values) { return Db.Scalar(DbFile, sql, values); }
+		public void Exec(string sql, params object[] values) { Db.Scalar(DbFile, sql, values); }
 	}
 
 	[CollectionDefinition("site")]
@@ -76,12 +76,16 @@ namespace IPMAN.Tests
 
 	public static class Db
 	{
-		public static object Scalar(string file, string sql)
+		/// <summary>Runs sql with its values bound, in order, to its ? placeholders.</summary>
+		public static object Scalar(string file, string sql, params object[] values)
 		{
 			using(SqliteConnection conn = new SqliteConnection("Data Source=" + file + ";Version=3;Default Timeout=5"))
 			{
 				conn.Open();
-				return new SqliteCommand(sql, conn).ExecuteScalar();
+				SqliteCommand command = new SqliteCommand(sql, conn);
+				foreach(object value in values)
+					command.Parameters.Add(new SqliteParameter { Value = value });
+				return command.ExecuteScalar();
 			}
 		}
 	}
@@ -96,9 +100,10 @@ namespace IPMAN.Tests
 		public HttpStatusCode Status;
 		public string Location;
 
-		public Browser(string language = null)
+		public Browser(string language = null, string userAgent = null)
 		{
 			http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = Cookies });
+			if(userAgent != null) http.DefaultRequestHeaders.UserAgent.ParseAdd(userAgent);
 			http.BaseAddress = new Uri("http://127.0.0.1:" + SiteFixture.Port + "/IPMAN/");
 			if(language != null) Cookies.Add(new Cookie("language", language, "/", "127.0.0.1"));
 		}

@@ -13,7 +13,7 @@
 <asp:BoundColumn DataField="pingcount" HeaderText="Pings" />
 <asp:BoundColumn DataField="responsecount" HeaderText="Responses" />
 <asp:BoundColumn DataField="lastresponse" HeaderText="Last Response" />
-<asp:ButtonColumn CommandName="Delete" Text="Delete" ButtonType="PushButton" />
+<asp:TemplateColumn><ItemTemplate><asp:Button runat="server" CommandName="Delete" Text="Delete" CausesValidation="false" /></ItemTemplate></asp:TemplateColumn>
 </Columns>
 </asp:DataGrid>
 <table id="tableAddIp" runat="server">
