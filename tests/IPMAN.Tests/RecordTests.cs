@@ -19,13 +19,13 @@ namespace IPMAN.Tests
 			b.Get("ipinfo.aspx?ip=" + ip);
 			Assert.Equal("127.10.0.1", b.Value("labIP"));
 			b.Post("btnUpdate", "ddlState", "1", "txtDns", "printer", "txtUser", "alice", "txtOS", "linux");
-			Assert.Equal("alice", site.Scalar("select user from ipinfo where state=1 and dns='printer' and os='linux' and ip=" + ip));
+			Assert.Equal("alice", site.Scalar("select user from ipinfo where state=1 and dns=? and os=? and ip=?", "printer", "linux", ip));
 			b.Get("ipinfo.aspx?ip=" + ip);
 			Assert.Equal("alice", b.Value("txtUser"));
 			b.Post("btnUpdate", "ddlState", "2", "txtUser", "bob");
-			Assert.Equal("bob", site.Scalar("select user from ipinfo where state=2 and dns='printer' and ip=" + ip));
+			Assert.Equal("bob", site.Scalar("select user from ipinfo where state=2 and dns=? and ip=?", "printer", ip));
 			b.Post("btnDelete");
-			Assert.Equal(0L, site.Scalar("select count(*) from ipinfo where ip=" + ip));
+			Assert.Equal(0L, site.Scalar("select count(*) from ipinfo where ip=?", ip));
 			Assert.Equal("", b.Value("txtUser"));
 			Assert.Equal("0", b.Value("ddlState"));
 		}
@@ -34,7 +34,7 @@ namespace IPMAN.Tests
 		public void RecordIsReadOnlyWithoutLogin()
 		{
 			long ip = IpAddr.dotIp2intIp("127.10.0.2");
-			site.Exec("insert into ipinfo (ip,state,mac) values(" + ip + ",2,'00:11:22:33:44:55')");
+			site.Exec("insert into ipinfo (ip,state,mac) values(?,?,?)", ip, 2, "00:11:22:33:44:55");
 			Browser b = new Browser();
 			b.Get("ipinfo.aspx?ip=" + ip);
 			Assert.Equal("00:11:22:33:44:55", b.Value("txtMac"));
@@ -47,7 +47,7 @@ namespace IPMAN.Tests
 		public void SearchByWordByAddressAndEmpty()
 		{
 			long ip = IpAddr.dotIp2intIp("127.10.0.3");
-			site.Exec("insert into ipinfo (ip,state,dns,location) values(" + ip + ",1,'searched-host','room 42b')");
+			site.Exec("insert into ipinfo (ip,state,dns,location) values(?,?,?,?)", ip, 1, "searched-host", "room 42b");
 			Browser b = new Browser();
 			b.Get("ip_search.aspx");
 			b.Post("btnSearch", "txtContent", "42B");

@@ -31,7 +31,7 @@ namespace IPMAN.Tests
 			typeof(Service1).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Service, arguments);
 		}
 
-		public object Scalar(string sql) { return Db.Scalar(DbFile, sql); }
+		public object Scalar(string sql, params object[] values) { return Db.Scalar(DbFile, sql, values); }
 
 		public void Dispose()
 		{
@@ -53,7 +53,7 @@ namespace IPMAN.Tests
 		[Fact]
 		public void PingRoundCountsAnsweringLoopbackAddresses()
 		{
-			fixture.Scalar("insert into IpMonitor (ip,description) values(2130706433,'lo 1'),(2130706434,'lo 2'),(2130706435,'lo 3')");
+			fixture.Scalar("insert into IpMonitor (ip,description) values(?,?),(?,?),(?,?)", 2130706433, "lo 1", 2130706434, "lo 2", 2130706435, "lo 3");
 			fixture.Call("timerPing_Elapsed", null, null);
 			Assert.Equal(3L, fixture.Scalar("select count(*) from IpMonitor where state=1 and pingcount=1 and responsecount=1"));
 			DateTime last = DateTime.Parse((string)fixture.Scalar("select min(lastresponse) from IpMonitor"));
@@ -75,9 +75,9 @@ namespace IPMAN.Tests
 			}
 			for(int i = 0; i < 50 && (long)fixture.Scalar("select count(*) from LogData") < 5; i++)
 				Thread.Sleep(100);
-			Assert.Equal(5L, fixture.Scalar("select count(*) from LogData where source='" + bound + "'"));
+			Assert.Equal(5L, fixture.Scalar("select count(*) from LogData where source=?", bound.ToString()));
 			foreach(string expected in new[] { "0 6 <6>kernel: one digit", "23 7 <191>three digits", "0 5 <5>a>b", "-1 -1 no priority", "1 5 <13>over tcp" })
-				Assert.Equal(expected, fixture.Scalar("select facility||' '||level||' '||message from LogData where message='" + expected.Split(new[] { ' ' }, 3)[2] + "'"));
+				Assert.Equal(expected, fixture.Scalar("select facility||' '||level||' '||message from LogData where message=?", expected.Split(new[] { ' ' }, 3)[2]));
 		}
 
 	}
@@ -99,7 +99,7 @@ namespace IPMAN.Tests
 					Thread.Sleep(1000);
 					Assert.False(service.HasExited);
 					Process.Start("logger", "--udp --server " + Dns.GetHostName() + " --port 514 \"" + message + "\"").WaitForExit();
-					if(File.Exists(db)) stored = (long)Db.Scalar(db, "select count(*) from LogData where message like '%" + message + "'");
+					if(File.Exists(db)) stored = (long)Db.Scalar(db, "select count(*) from LogData where message like ?", "%" + message);
 				}
 				Assert.True(stored > 0);
 			}
@@ -107,7 +107,7 @@ namespace IPMAN.Tests
 			{
 				Process.Start("kill", "-TERM " + service.Id).WaitForExit();
 				Assert.True(service.WaitForExit(20000));
-				if(File.Exists(db)) Db.Scalar(db, "delete from LogData where message like '%" + message + "'");
+				if(File.Exists(db)) Db.Scalar(db, "delete from LogData where message like ?", "%" + message);
 			}
 			Assert.Equal(0, service.ExitCode);
 		}

@@ -14,8 +14,8 @@ namespace IPMAN.Tests
 
 		long Subnet(long pid, string start, string end, int mask, string description)
 		{
-			return Convert.ToInt64(site.Scalar("insert into subnet (pid,startip,endip,issubnet,mask,description) values(" + pid + ","
-				+ IpAddr.dotIp2intIp(start) + "," + IpAddr.dotIp2intIp(end) + ",1," + mask + ",'" + description + "'); select last_insert_rowid()"));
+			return Convert.ToInt64(site.Scalar("insert into subnet (pid,startip,endip,issubnet,mask,description) values(?,?,?,?,?,?); select last_insert_rowid()",
+				pid, IpAddr.dotIp2intIp(start), IpAddr.dotIp2intIp(end), 1, mask, description));
 		}
 
 		static Browser Admin()
@@ -76,7 +76,7 @@ namespace IPMAN.Tests
 			Assert.Equal("127.4.0.255", b.Value("labEndIp1"));
 			b.Post("btnConfirm");
 			Assert.Contains("labAddOver", b.Html);
-			Assert.Equal(1L, site.Scalar("select count(*) from subnet where pid=0 and mask=24 and description='added root' and startip=" + IpAddr.dotIp2intIp("127.4.0.0")));
+			Assert.Equal(1L, site.Scalar("select count(*) from subnet where pid=0 and mask=24 and description=? and startip=?", "added root", IpAddr.dotIp2intIp("127.4.0.0")));
 			Assert.Contains("127.4.0.0~127.4.0.255", b.Get("subnetmap.aspx"));
 		}
 
@@ -96,7 +96,7 @@ namespace IPMAN.Tests
 		public void ViewSubnetInItsThreeModesAndPages()
 		{
 			long id = Subnet(0, "127.5.0.0", "127.5.0.127", 25, "viewed");
-			site.Exec("insert into ipinfo (ip,state,dns) values(" + IpAddr.dotIp2intIp("127.5.0.1") + ",1,'host-a'),(" + IpAddr.dotIp2intIp("127.5.0.70") + ",2,'host-b')");
+			site.Exec("insert into ipinfo (ip,state,dns) values(?,?,?),(?,?,?)", IpAddr.dotIp2intIp("127.5.0.1"), 1, "host-a", IpAddr.dotIp2intIp("127.5.0.70"), 2, "host-b");
 			Browser b = new Browser();
 			b.Get("subnet.aspx?id=" + id);
 			Assert.Equal("128", b.Value("labIpNumber"));
@@ -125,7 +125,7 @@ namespace IPMAN.Tests
 			Browser b = Edit(id);
 			Assert.Equal("old text", b.Value("txtDescription"));
 			b.Post("btnUpdate", "txtDescription", "new text");
-			Assert.Equal("new text", site.Scalar("select description from subnet where id=" + id));
+			Assert.Equal("new text", site.Scalar("select description from subnet where id=?", id));
 		}
 
 		[Fact]
@@ -138,12 +138,12 @@ namespace IPMAN.Tests
 			Assert.Equal("127.7.0.192", b.Value("txtStartIp4"));
 			b.Post("SubmitSplit", "txtDescription2", "second quarter");
 			Assert.Contains("labOverInfo", b.Html);
-			Assert.Equal(4L, site.Scalar("select count(*) from subnet where issubnet=1 and mask=26 and pid=" + id));
-			Assert.Equal(IpAddr.dotIp2intIp("127.7.0.127"), site.Scalar("select endip from subnet where description='second quarter' and pid=" + id));
+			Assert.Equal(4L, site.Scalar("select count(*) from subnet where issubnet=1 and mask=26 and pid=?", id));
+			Assert.Equal(IpAddr.dotIp2intIp("127.7.0.127"), site.Scalar("select endip from subnet where description=? and pid=?", "second quarter", id));
 			b.Get("subnet_edit.aspx?id=" + id);
 			Assert.Contains("<td>127.7.0.128</td><td>127.7.0.191</td>", b.Html);
 			b.Post("btnDelSubnet");
-			Assert.Equal(0L, site.Scalar("select count(*) from subnet where pid=" + id));
+			Assert.Equal(0L, site.Scalar("select count(*) from subnet where pid=?", id));
 		}
 
 		[Fact]
@@ -156,20 +156,20 @@ namespace IPMAN.Tests
 			b.Post("btnGenForm", "ddlChildNetNumber", "2");
 			Assert.Equal("2", b.Value("labSubnetNumber"));
 			b.Post("SubmitSplit", "txtStartIp1", "127.8.0.0", "txtEndIp1", "127.8.0.99", "txtStartIp2", "127.8.0.100", "txtEndIp2", "127.8.0.255");
-			Assert.Equal(2L, site.Scalar("select count(*) from subnet where issubnet=0 and mask=0 and pid=" + id));
-			Assert.Equal(IpAddr.dotIp2intIp("127.8.0.99"), site.Scalar("select endip from subnet where pid=" + id + " order by startip limit 1"));
+			Assert.Equal(2L, site.Scalar("select count(*) from subnet where issubnet=0 and mask=0 and pid=?", id));
+			Assert.Equal(IpAddr.dotIp2intIp("127.8.0.99"), site.Scalar("select endip from subnet where pid=? order by startip limit 1", id));
 		}
 
 		[Fact]
 		public void DeleteRootNetworkAndItsRecords()
 		{
 			long id = Subnet(0, "127.9.0.0", "127.9.0.255", 24, "to delete");
-			site.Exec("insert into ipinfo (ip,state) values(" + IpAddr.dotIp2intIp("127.9.0.5") + ",1)");
+			site.Exec("insert into ipinfo (ip,state) values(?,?)", IpAddr.dotIp2intIp("127.9.0.5"), 1);
 			Browser b = Edit(id);
 			b.Post("btnDelRootNet");
 			Assert.EndsWith("subnet_edit_delover.htm", b.Location);
-			Assert.Equal(0L, site.Scalar("select count(*) from subnet where id=" + id));
-			Assert.Equal(0L, site.Scalar("select count(*) from ipinfo where ip=" + IpAddr.dotIp2intIp("127.9.0.5")));
+			Assert.Equal(0L, site.Scalar("select count(*) from subnet where id=?", id));
+			Assert.Equal(0L, site.Scalar("select count(*) from ipinfo where ip=?", IpAddr.dotIp2intIp("127.9.0.5")));
 			Assert.Contains("deleted", b.Get("subnet_edit_delover.htm"));
 		}
 
@@ -177,14 +177,14 @@ namespace IPMAN.Tests
 		public void ScanLoopbackRangeWithAndWithoutHostNames()
 		{
 			long id = Subnet(0, "127.0.0.0", "127.0.0.7", 29, "loopback");
-			site.Exec("insert into ipinfo (ip,state) values(" + IpAddr.dotIp2intIp("127.0.0.3") + ",0)");
+			site.Exec("insert into ipinfo (ip,state) values(?,?)", IpAddr.dotIp2intIp("127.0.0.3"), 0);
 			Browser b = Edit(id);
 			b.Post("btnScan");
-			Assert.Equal((byte)1, site.Scalar("select state from ipinfo where ip=" + IpAddr.dotIp2intIp("127.0.0.3")));
-			Assert.Equal(1L, site.Scalar("select count(*) from ipinfo where ip between " + IpAddr.dotIp2intIp("127.0.0.0") + " and " + IpAddr.dotIp2intIp("127.0.0.7")));
+			Assert.Equal((byte)1, site.Scalar("select state from ipinfo where ip=?", IpAddr.dotIp2intIp("127.0.0.3")));
+			Assert.Equal(1L, site.Scalar("select count(*) from ipinfo where ip between ? and ?", IpAddr.dotIp2intIp("127.0.0.0"), IpAddr.dotIp2intIp("127.0.0.7")));
 			b.Post("btnScan", "chkGetDns", "on");
-			Assert.Equal(7L, site.Scalar("select count(*) from ipinfo where state=1 and ip between " + IpAddr.dotIp2intIp("127.0.0.1") + " and " + IpAddr.dotIp2intIp("127.0.0.7")));
-			Assert.Equal("localhost", site.Scalar("select dns from ipinfo where ip=" + IpAddr.dotIp2intIp("127.0.0.1")));
+			Assert.Equal(7L, site.Scalar("select count(*) from ipinfo where state=1 and ip between ? and ?", IpAddr.dotIp2intIp("127.0.0.1"), IpAddr.dotIp2intIp("127.0.0.7")));
+			Assert.Equal("localhost", site.Scalar("select dns from ipinfo where ip=?", IpAddr.dotIp2intIp("127.0.0.1")));
 		}
 	}
 }

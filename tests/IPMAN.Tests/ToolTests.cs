@@ -69,7 +69,7 @@ namespace IPMAN.Tests
 			}
 			finally
 			{
-				site.Exec("update admin set password='21232F297A57A5A743894A0E4A801FC3'");
+				site.Exec("update admin set password=?", "21232F297A57A5A743894A0E4A801FC3");
 			}
 		}
 
@@ -78,7 +78,7 @@ namespace IPMAN.Tests
 		{
 			Browser b = new Browser("zh-CN");
 			Assert.Contains("您尚未以管理员身份登录", b.Get("authen_err.aspx"));
-			site.Exec("insert into [group] (name,description) values('operators','network operators')");
+			site.Exec("insert into [group] (name,description) values(?,?)", "operators", "network operators");
 			Assert.Contains("<td>operators</td><td>network operators</td>", b.Get("usergroup.aspx"));
 			Assert.Contains("<span id=\"Title1_labTitle\">Title control test</span>", b.Get("test.aspx"));
 			Assert.Contains("Contact", b.Get("/MyWeb/en/help-contact.aspx"));
