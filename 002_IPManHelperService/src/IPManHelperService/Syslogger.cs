@@ -203,7 +203,7 @@ namespace IPManHelperService
 				string strLevel = null;
 
 				// 如果有'>'号标识是符合syslog格式的日志
-				for(int i=2; i<6 && i<strRecv.Length && strRecv[0] == '<'; i++ )
+				for(int i=2; i<6 && i<strRecv.Length; i++ )
 				{
 					if( strRecv[i] == '>' )
 					{
