@@ -4,5 +4,4 @@
 set -e
 cd "$(dirname "$0")/.."
 dotnet build --disable-build-servers -nologo -v q tests/IPMAN.Tests/IPMAN.Tests.csproj
-export MONO_IOMAP=all
 unshare -n bash -c 'ip link set lo up && dotnet test --no-build -nologo tests/IPMAN.Tests/IPMAN.Tests.csproj "$@"' -- "$@"

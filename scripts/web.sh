@@ -7,7 +7,6 @@ cd "$(dirname "$0")/.."
 SITE=$(realpath "${SITE_DIR:-001_IPMAN/src}")
 PORT=${WEB_PORT:-8080}
 FCGI=${FCGI_PORT:-9000}
-export MONO_IOMAP=all
 [ -n "$SITE_DIR" ] || dotnet build --disable-build-servers -nologo -v q 001_IPMAN/src/IPMAN/IPMAN.csproj
 [ -f "$SITE/db/ipman.db" ] || sqlite3 "$SITE/db/ipman.db" < "$SITE/db/ipman.sql"
 RUN=$(mktemp -d)
