@@ -77,6 +77,8 @@ namespace System.Data.OleDb
 		public OleDbCommand() { }
 		public OleDbCommand(string commandText, OleDbConnection connection) { CommandText = commandText; Connection = connection; }
 
+		// Each SQLite command is disposed once it has run: an undisposed one keeps its connection's
+		// file open after Close.
 		internal SqliteCommand Build()
 		{
 			SqliteCommand cmd = new SqliteCommand(Connection.inner);
@@ -95,14 +97,14 @@ namespace System.Data.OleDb
 
 		public int ExecuteNonQuery()
 		{
-			try { return Build().ExecuteNonQuery(); }
+			try { using(SqliteCommand cmd = Build()) return cmd.ExecuteNonQuery(); }
 			catch(SqliteException e) { throw new OleDbException(e.Message, e); }
 		}
 
 		public object ExecuteScalar()
 		{
 			object value;
-			try { value = Build().ExecuteScalar(); }
+			try { using(SqliteCommand cmd = Build()) value = cmd.ExecuteScalar(); }
 			catch(SqliteException e) { throw new OleDbException(e.Message, e); }
 			if(value is long && (long)value >= int.MinValue && (long)value <= int.MaxValue)
 				return (int)(long)value;
@@ -138,7 +140,7 @@ namespace System.Data.OleDb
 
 		public int Fill(DataSet dataSet, string srcTable)
 		{
-			try { return new SqliteDataAdapter(SelectCommand.Build()).Fill(dataSet, srcTable); }
+			try { using(SqliteCommand cmd = SelectCommand.Build()) return new SqliteDataAdapter(cmd).Fill(dataSet, srcTable); }
 			catch(SqliteException e) { throw new OleDbException(e.Message, e); }
 		}
 	}

@@ -27,6 +27,7 @@ namespace IPMAN.Tests
 			Assert.False(b.IsAdmin());
 			Assert.EndsWith("authen_err.aspx", b.Location);
 			b.Login();
+			Assert.Equal(0, site.OpenDbFiles());
 			Assert.True(b.IsAdmin());
 			b.Get("index.aspx?behind=btnLogout_Click");
 			Assert.False(b.IsAdmin());

@@ -21,6 +21,13 @@ namespace IPMAN.Tests
 			Assert.DoesNotContain("tableAddIp", b.Html);
 			Assert.DoesNotContain("btnReset", b.Html);
 			Assert.DoesNotContain("value=\"Delete\"", b.Html);
+			Browser admin = new Browser();
+			admin.Login();
+			admin.Get("ipmonitor.aspx");
+			Browser visitor = admin.WithoutLogin();
+			visitor.Post("btnReset");
+			Assert.EndsWith("authen_err.aspx", visitor.Location);
+			Assert.Equal(1L, site.Scalar("select count(*) from IpMonitor where pingcount=4 and description=?", "watched"));
 		}
 
 		[Fact]
@@ -33,15 +40,18 @@ namespace IPMAN.Tests
 			b.Post("btnAdd", "txtIp", "127.12.0.1", "txtDescription", "first");
 			b.Post("btnAdd", "txtIp", "127.12.0.2", "txtDescription", "second");
 			Assert.Equal(1L, site.Scalar("select count(*) from IpMonitor where description=? and ip=?", "first", IpAddr.dotIp2intIp("127.12.0.1")));
+			Assert.Equal(0, site.OpenDbFiles());
 			string delete = Regex.Match(b.Html, "<td>127.12.0.1</td>.*?name=\"([^\"]*)\" value=\"Delete\"", RegexOptions.Singleline).Groups[1].Value;
 			Assert.Matches("<input[^>]*name=\"btnAdd\"[^>]*onclick=\"WebForm_DoPostback", b.Html);
 			Assert.DoesNotMatch("<input[^>]*value=\"Delete\"[^>]*onclick", b.Html);
 			b.Post(delete);
 			Assert.Equal(0L, site.Scalar("select count(*) from IpMonitor where description=?", "first"));
 			Assert.Contains("<td>127.12.0.2</td>", b.Html);
+			Assert.Equal(0, site.OpenDbFiles());
 			site.Exec("update IpMonitor set state=1,pingcount=7,responsecount=5,lastresponse=datetime('now') where description=?", "second");
 			b.Post("btnReset");
 			Assert.Equal(1L, site.Scalar("select count(*) from IpMonitor where state=0 and pingcount=0 and responsecount=0 and lastresponse is null and description=?", "second"));
+			Assert.Equal(0, site.OpenDbFiles());
 		}
 
 		void Log(string ago, string source, int facility, int level, string message)

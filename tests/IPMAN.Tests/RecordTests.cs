@@ -18,8 +18,10 @@ namespace IPMAN.Tests
 			b.Login();
 			b.Get("ipinfo.aspx?ip=" + ip);
 			Assert.Equal("127.10.0.1", b.Value("labIP"));
+			Assert.Equal(0, site.OpenDbFiles());
 			b.Post("btnUpdate", "ddlState", "1", "txtDns", "printer", "txtUser", "alice", "txtOS", "linux");
 			Assert.Equal("alice", site.Scalar("select user from ipinfo where state=1 and dns=? and os=? and ip=?", "printer", "linux", ip));
+			Assert.Equal(0, site.OpenDbFiles());
 			b.Get("ipinfo.aspx?ip=" + ip);
 			Assert.Equal("alice", b.Value("txtUser"));
 			b.Post("btnUpdate", "ddlState", "2", "txtUser", "bob");
@@ -28,6 +30,7 @@ namespace IPMAN.Tests
 			Assert.Equal(0L, site.Scalar("select count(*) from ipinfo where ip=?", ip));
 			Assert.Equal("", b.Value("txtUser"));
 			Assert.Equal("0", b.Value("ddlState"));
+			Assert.Equal(0, site.OpenDbFiles());
 		}
 
 		[Fact]
@@ -41,6 +44,13 @@ namespace IPMAN.Tests
 			Assert.Equal("2", b.Value("ddlState"));
 			Assert.Matches("<input[^>]*name=\"btnUpdate\"[^>]*disabled", b.Html);
 			Assert.Matches("<input[^>]*name=\"btnDelete\"[^>]*disabled", b.Html);
+			Browser admin = new Browser();
+			admin.Login();
+			admin.Get("ipinfo.aspx?ip=" + ip);
+			Browser visitor = admin.WithoutLogin();
+			visitor.Post("btnDelete");
+			Assert.EndsWith("authen_err.aspx", visitor.Location);
+			Assert.Equal(1L, site.Scalar("select count(*) from ipinfo where ip=?", ip));
 		}
 
 		[Fact]

@@ -69,6 +69,16 @@ namespace IPMAN.Tests
 
 		public object Scalar(string sql, params object[] values) { return Db.Scalar(DbFile, sql, values); }
 		public void Exec(string sql, params object[] values) { Db.Scalar(DbFile, sql, values); }
+
+		/// <summary>How many files open in any process are the site's database: none once each request has closed its connection.</summary>
+		public int OpenDbFiles()
+		{
+			ProcessStartInfo ls = new ProcessStartInfo("sh", "-c \"ls -l /proc/[0-9]*/fd 2>/dev/null | grep -c '" + DbFile + "$'\"");
+			ls.UseShellExecute = false;
+			ls.RedirectStandardOutput = true;
+			using(Process p = Process.Start(ls))
+				return int.Parse(p.StandardOutput.ReadToEnd().Trim());
+		}
 	}
 
 	[CollectionDefinition("site")]
@@ -80,9 +90,9 @@ namespace IPMAN.Tests
 		public static object Scalar(string file, string sql, params object[] values)
 		{
 			using(SqliteConnection conn = new SqliteConnection("Data Source=" + file + ";Version=3;Default Timeout=5"))
+			using(SqliteCommand command = new SqliteCommand(sql, conn))
 			{
 				conn.Open();
-				SqliteCommand command = new SqliteCommand(sql, conn);
 				foreach(object value in values)
 					command.Parameters.Add(new SqliteParameter { Value = value });
 				return command.ExecuteScalar();
@@ -126,6 +136,12 @@ namespace IPMAN.Tests
 		public void Login(string password = "admin")
 		{
 			Get("index.aspx?behind=btnLogin_Click&password=" + Uri.EscapeDataString(password));
+		}
+
+		/// <summary>Another session, never logged in, that holds this session's last page and form.</summary>
+		public Browser WithoutLogin()
+		{
+			return new Browser { Html = Html, Url = Url };
 		}
 
 		public bool IsAdmin()

@@ -90,6 +90,11 @@ namespace IPMAN.Tests
 				Assert.Equal(HttpStatusCode.Found, b.Status);
 				Assert.EndsWith("authen_err.aspx", b.Location);
 			}
+			long id = Subnet(0, "127.14.0.0", "127.14.0.255", 24, "kept");
+			Browser visitor = Edit(id).WithoutLogin();
+			visitor.Post("btnUpdate", "txtDescription", "changed");
+			Assert.EndsWith("authen_err.aspx", visitor.Location);
+			Assert.Equal("kept", site.Scalar("select description from subnet where id=?", id));
 		}
 
 		[Fact]
@@ -116,6 +121,11 @@ namespace IPMAN.Tests
 			Assert.Contains(">127.5.0.2<", b.Html);
 			Assert.Contains(">127.5.0.127<", b.Html);
 			Assert.DoesNotContain(">127.5.0.70<", b.Html);
+			// 100 addresses: a page of 64, then a last one of 36.
+			b.Get("subnet.aspx?id=" + Subnet(0, "127.5.1.0", "127.5.1.99", 0, "partial page"));
+			Assert.Equal(new[] { "0", "1" }, b.Options("ddlPage"));
+			b.Post("ddlPage", "ddlPage", "1");
+			Assert.Contains(">127.5.1.99<", b.Html);
 		}
 
 		[Fact]
@@ -144,6 +154,7 @@ namespace IPMAN.Tests
 			Assert.Contains("<td>127.7.0.128</td><td>127.7.0.191</td>", b.Html);
 			b.Post("btnDelSubnet");
 			Assert.Equal(0L, site.Scalar("select count(*) from subnet where pid=?", id));
+			Assert.Equal(0, site.OpenDbFiles());
 		}
 
 		[Fact]
@@ -170,6 +181,7 @@ namespace IPMAN.Tests
 			Assert.EndsWith("subnet_edit_delover.htm", b.Location);
 			Assert.Equal(0L, site.Scalar("select count(*) from subnet where id=?", id));
 			Assert.Equal(0L, site.Scalar("select count(*) from ipinfo where ip=?", IpAddr.dotIp2intIp("127.9.0.5")));
+			Assert.Equal(0, site.OpenDbFiles());
 			Assert.Contains("deleted", b.Get("subnet_edit_delover.htm"));
 		}
 

@@ -61,6 +61,7 @@ namespace IPMAN.Tests
 			{
 				Change(b, "admin", "secret", "secret");
 				Assert.Equal("Password Changed.", b.Value("output"));
+				Assert.Equal(0, site.OpenDbFiles());
 				Assert.DoesNotContain("txtOldPwd", b.Html);
 				b.Login("admin");
 				Assert.False(b.IsAdmin());

@@ -94,6 +94,7 @@ namespace IPMAN
 			cmd.Parameters.Add("@password",Obsaza.Tools.Md5String(txtOldPwd.Text));
 			
 			conn.Open();
+			try {
 			OleDbDataReader odr=cmd.ExecuteReader();
 			bool pwdOK=false;
 			if(odr.Read()) {
@@ -120,6 +121,10 @@ namespace IPMAN
 				//隐藏控件，因为重定向总是抛出一个错误
 				tabForm.Visible=false;
 				btnChangePwd.Visible=false;
+			}
+			}
+			finally {
+				conn.Close();
 			}
 		}
 	}

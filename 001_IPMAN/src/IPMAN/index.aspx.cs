@@ -77,7 +77,7 @@ namespace IPMAN
 			else {
 				//从COOKIE中读取语言设置
 				try {
-					string cultureStr=Request.Cookies.Get("language").Value;
+					string cultureStr=Request.Cookies.Get("language")==null ? null : Request.Cookies.Get("language").Value;
 					if(cultureStr!=null && cultureStr.Length>2) {
 						Session["language"]=cultureStr;
 						System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.CreateSpecificCulture(cultureStr);
@@ -173,6 +173,8 @@ namespace IPMAN
 			else {
 				Session["logined"]="FALSE";
 			}
+			odr.Close();
+			conn.Close();
 			Response.Redirect("index.aspx");
 		}
 

@@ -118,7 +118,7 @@ namespace IPMAN
 			
 			if(Obsaza.IpAddr.IsValidDotIp(strKeyWord))
 			{
-				sql.Append(" or " + "ip='" + Obsaza.IpAddr.dotIp2intIp(strKeyWord).ToString() + "'");
+				sql.Append(" or " + "ip=" + Obsaza.IpAddr.dotIp2intIp(strKeyWord).ToString());
 				isDotIp=true;
 			}
 			
@@ -197,8 +197,15 @@ namespace IPMAN
 			try{
 				objCommand.ExecuteNonQuery();
 				resultGrid.EditItemIndex=-1;
-			}catch(Exception)
+			}catch(Exception exc)
 			{	
+				// The row stays in edit with what was typed, and the error is shown.
+				labResult.Text=exc.Message;
+				return;
+			}
+			finally
+			{
+				objCommand.Connection.Close();
 			}
 			
 			Search();

@@ -133,6 +133,10 @@ namespace IPMAN
 					btnDelete.Enabled = false;
 				}
 			}
+			else if(Session["logined"] == null || Session["logined"].ToString() != "TRUE")
+			{
+				Response.Redirect("authen_err.aspx");
+			}
 		}
 
 		private void UpdatePage()
@@ -163,6 +167,8 @@ namespace IPMAN
 				txtNetworkInterface.Text = dr["networkInterface"].ToString();
 				txtOS.Text = dr["OS"].ToString();
 			}
+			dr.Close();
+			conn.Close();
 		}
 
 
@@ -259,6 +265,7 @@ namespace IPMAN
 					output.Text = e2.Message + cms1.CommandText;
 				}
 			}
+			conn.Close();
 		}
 
 		private void btnDelete_Click(object sender, System.EventArgs e)
@@ -273,6 +280,10 @@ namespace IPMAN
 			catch(Exception e2)
 			{
 				output.Text = e2.Message; 
+			}
+			finally
+			{
+				conn.Close();
 			}
 			//清空现有文本
 			txtDns.Text = "";

@@ -82,6 +82,10 @@ namespace IPMAN
 				}
 				BindData();
 			}
+			else if(Session["logined"] == null || Session["logined"].ToString() != "TRUE")
+			{
+				Response.Redirect("authen_err.aspx");
+			}
 		}
 
 		private void BindData()
@@ -135,6 +139,10 @@ namespace IPMAN
 			{
 				output.Text = e2.Message; 
 			}
+			finally
+			{
+				conn.Close();
+			}
 		}
 
 		private void ipMonitorGrid_DeleteCommand(object source, DataGridCommandEventArgs e)
@@ -150,6 +158,10 @@ namespace IPMAN
 			catch(Exception e2)
 			{
 				output.Text = e2.Message; 
+			}
+			finally
+			{
+				conn.Close();
 			}
 		}
 
@@ -167,6 +179,10 @@ namespace IPMAN
 			catch(Exception e2)
 			{
 				output.Text = e2.Message;
+			}
+			finally
+			{
+				conn.Close();
 			}
 		}
 	}

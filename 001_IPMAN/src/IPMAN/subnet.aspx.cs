@@ -175,7 +175,7 @@ namespace IPMAN
 			int pagenumber = firstItem/ipBlock;
 			
 			long ipnumber=endIp-startIp+1;
-			int maxNumIp = (int)ipnumber/nPageSize;
+			int maxNumIp = (int)((ipnumber+nPageSize-1)/nPageSize);
 			int maxpagenumber = maxNumIp/ipBlock + 1 ;
 
 			ListItem firstPage;

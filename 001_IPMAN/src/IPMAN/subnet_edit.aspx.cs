@@ -128,13 +128,12 @@ namespace IPMAN
 			}
 
 			conn=new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;"+"Data Source="+Server.MapPath((String)System.Configuration.ConfigurationSettings.AppSettings ["DBFile"]));
-			if(this.Page.IsPostBack ==false)
-			{
                   if(Session["logined"]==null || Session["logined"].ToString()!="TRUE")
                   {
                           Response.Redirect("authen_err.aspx");
                    }
-			
+			if(this.Page.IsPostBack ==false)
+			{
 				lnkBack.NavigateUrl = "subnet.aspx?id="+subnetId;
 
 				FillSubnetInfo();	
@@ -261,9 +260,15 @@ namespace IPMAN
 		{
 			IpScan scan = new IpScan();
 			conn.Open();
+			try
+			{
 			scan.ScanIpRange(IpAddr.dotIp2intIp(labStartIp.Text),
 				IpAddr.dotIp2intIp(labEndIp.Text), conn, chkGetDns.Checked);
+			}
+			finally
+			{
 			conn.Close ();
+			}
 		}
 
 		private void FillSubnetInfo()
@@ -574,7 +579,14 @@ namespace IPMAN
 			myCommand.Fill(myDS,"subnet");
 			DataView subnetView = new DataView(myDS.Tables["subnet"]);
 			conn.Open();
+			try
+			{
 			DeleteChildSubnets(subnetId,conn,subnetView);
+			}
+			finally
+			{
+			conn.Close();
+			}
 			BindDataSubnetGrid();
 			labSubnetState.Text="Subnets are deleted, please reload to update page.本网段子网划分已经删除，点击<A onclick='parent.window.location.reload()' href='#'>刷新</A>更新左边的IP子网树，或者按其它方式进行划分：";
 		}
@@ -612,6 +624,10 @@ namespace IPMAN
 			catch(Exception exc)
 			{
 				output.Text = exc.Message;
+			}
+			finally
+			{
+				conn.Close();
 			}
 
 		}

@@ -208,6 +208,10 @@ namespace IPMAN
 			{
 				output.Text=ex.Message+ex.StackTrace+myCommand.CommandText;
 			}
+			finally
+			{
+				conn.Close();
+			}
 			BindData();
 		}
 
