@@ -121,6 +121,7 @@ namespace Obsaza
 			{
 				mibout[0] = 0xff;
 			}
+			s.Close();
 			return mibout;
 		}
 
@@ -145,7 +146,7 @@ namespace Obsaza
 				temp = Convert.ToInt16(mibin[i]);
 				if (temp > 128)
 				{
-					temp = ((temp/128)*128) + Convert.ToInt16(mibin[i+1]);
+					temp = ((temp-128)*128) + Convert.ToInt16(mibin[i+1]);
 					i++;
 				}
 				mib = mib + "." + temp;
