@@ -61,6 +61,16 @@ namespace IPMAN.Tests
 		}
 
 		[Fact]
+		public void PingKeepsEachReplysTimeAsItCame()
+		{
+			// The round's Obsaza.Ping, over a receive window of 2*60+100 ms: loopback answers at once.
+			Type ping = typeof(Service1).Assembly.GetType("Obsaza.Ping");
+			int[] times = { -1, -1 };
+			ping.GetMethod("PingIpList").Invoke(Activator.CreateInstance(ping), new object[] { new long[] { 2130706433, 2130706434 }, 2, times });
+			Assert.All(times, time => Assert.InRange(time, 0, 100));
+		}
+
+		[Fact]
 		public void SyslogOverUdpAndTcpIsStoredWithFacilityAndLevel()
 		{
 			IPAddress bound = Dns.GetHostByName(Dns.GetHostName()).AddressList[0];
@@ -91,6 +101,7 @@ namespace IPMAN.Tests
 			string repo = SiteFixture.Repo(), db = Path.Combine(repo, "001_IPMAN/src/db/ipman.db");
 			string message = "service test " + Guid.NewGuid().ToString("N");
 			Process service = Process.Start(new ProcessStartInfo("bash", Path.Combine(repo, "scripts/service.sh")) { UseShellExecute = false });
+			TcpClient connected = new TcpClient();
 			try
 			{
 				long stored = 0;
@@ -102,11 +113,24 @@ namespace IPMAN.Tests
 					if(File.Exists(db)) stored = (long)Db.Scalar(db, "select count(*) from LogData where message like ?", "%" + message);
 				}
 				Assert.True(stored > 0);
+				// A syslog client that resets its TCP connection ends its own receiver, not the service.
+				IPAddress bound = Dns.GetHostByName(Dns.GetHostName()).AddressList[0];
+				using(TcpClient reset = new TcpClient())
+				{
+					reset.Connect(bound, 514);
+					reset.LingerState = new LingerOption(true, 0);
+					Thread.Sleep(500);
+				}
+				Thread.Sleep(1000);
+				Assert.False(service.HasExited);
+				// Nor does a client still connected keep it from stopping.
+				connected.Connect(bound, 514);
 			}
 			finally
 			{
 				Process.Start("kill", "-TERM " + service.Id).WaitForExit();
 				Assert.True(service.WaitForExit(20000));
+				connected.Close();
 				if(File.Exists(db)) Db.Scalar(db, "delete from LogData where message like ?", "%" + message);
 			}
 			Assert.Equal(0, service.ExitCode);

@@ -4,6 +4,7 @@ namespace IPManHelperService
 	using System.ServiceProcess;
 	using System.Data.OleDb;
 	using System.Timers;
+	using System.Threading;
 
 
 	/// <summary>
@@ -102,6 +103,8 @@ namespace IPManHelperService
 			long[] ipList;
 			int[] respArray;
 
+			// The syslog threads write on the same connection, so the round holds its lock.
+			Monitor.Enter(conn);
 			try
 			{
 				OleDbCommand cmd = new OleDbCommand("select count(*) from IpMonitor", conn);
@@ -147,6 +150,10 @@ namespace IPManHelperService
 			}
 			catch( Exception )
 			{
+			}
+			finally
+			{
+				Monitor.Exit(conn);
 			}
 
 		}

@@ -22,8 +22,15 @@ namespace IPManHelperService
 				Byte []RecvBuf = new Byte[2048];
 				// Each receive is stored as one message, so a message split over two reads becomes
 				// two rows.
-				int RecvLength = soTcp.Receive(RecvBuf, RecvBuf.Length, SocketFlags.None);
-				// A zero-length read means the peer closed the connection, which ends the loop.
+				int RecvLength = 0;
+				try
+				{
+					RecvLength = soTcp.Receive(RecvBuf, RecvBuf.Length, SocketFlags.None);
+				}
+				catch( SocketException )
+				{
+				}
+				// A zero-length read means the peer closed or reset the connection, which ends the loop.
 				if( RecvLength > 0 )
 				{
 					string strRecv = System.Text.Encoding.ASCII.GetString( RecvBuf, 0, RecvLength );
@@ -32,6 +39,7 @@ namespace IPManHelperService
 				else
 					break;
 			}
+			soTcp.Close();
 		}
 		
 		public Socket socket
@@ -47,6 +55,8 @@ namespace IPManHelperService
 		public void Process()
 		{
 			Thread thd2 = new Thread( new ThreadStart( this.Recv ) );
+			// A client that stays connected does not keep the stopped service running.
+			thd2.IsBackground = true;
 			thd2.Start();
 		}
 		private Socket soTcp = null;
@@ -70,7 +80,7 @@ namespace IPManHelperService
 		public Syslogger( OleDbConnection conn )
 		{
 			_conn = conn;
-			log = new EventLog("Syslogger", "Local", "IpManHelperService");
+			log = new EventLog("Syslogger", ".", "IpManHelperService");
 			try
 			{
 				udpSyslogThread = new Thread( new ThreadStart( StartReceiveFrom2 ) );
@@ -193,6 +203,8 @@ namespace IPManHelperService
 				return;
 
 			// 写日志
+			// The UDP, TCP and ping threads share the one connection, so each write holds its lock.
+			Monitor.Enter(_conn);
 			try
 			{
 				OleDbCommand cmd = new OleDbCommand("Insert into [LogData] (source,facility,[level],message) values(@source,@facility,@level,@message)", _conn);
@@ -232,6 +244,10 @@ namespace IPManHelperService
 			catch( Exception exp)
 			{
 				log.WriteEntry(exp.Message );
+			}
+			finally
+			{
+				Monitor.Exit(_conn);
 			}
 		}
 	}

@@ -132,6 +132,8 @@ namespace Obsaza
 				}
 				catch( Exception )
 				{
+					// Nothing arrived: the last reply must not be counted again.
+					RecvPacketLength = 0;
 				}
 				finally
 				{
