@@ -34,9 +34,9 @@ namespace IPMAN
 			rm = (System.Resources.ResourceManager) Application["RM"];
 			if(rm == null) return;
 
-			labSDnslookup.Text = (string) rm.GetString("dnslookup");
-			btnResolve.Text = (string) rm.GetString("resolve");
-			txtInputIpOrHostname = (string) rm.GetString("txtInputIpOrHostname");
+			labSDnslookup.Text = rm.GetString("dnslookup");
+			btnResolve.Text = rm.GetString("resolve");
+			txtInputIpOrHostname = rm.GetString("txtInputIpOrHostname");
 		}
 
 		private void Page_Load(object sender, System.EventArgs e)
@@ -61,7 +61,7 @@ namespace IPMAN
 				s.Append("<b>Alias List:</b><br>");
 				for(int i=0;i<h.Aliases.Length;i++)
 				{
-					s.Append("&nbsp;&nbsp;Alias"+i+"："+"<a href='http://"+h.Aliases[i].ToString()+"' target=_blank>"+h.Aliases[i].ToString()+"</a><BR>");
+					s.Append("&nbsp;&nbsp;Alias"+i+"："+"<a href='http://"+h.Aliases[i]+"' target=_blank>"+h.Aliases[i]+"</a><BR>");
 				}
 
 				s.Append("<b>Address List：</b><br>");

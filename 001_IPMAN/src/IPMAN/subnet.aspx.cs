@@ -189,7 +189,7 @@ namespace IPMAN
 
 			if (maxNumIp==0)
 			{
-				ListItem page0 = new ListItem(Obsaza.IpAddr.intIp2dotIp(startIp) + "——" + Obsaza.IpAddr.intIp2dotIp(endIp),(0).ToString());
+				ListItem page0 = new ListItem(Obsaza.IpAddr.intIp2dotIp(startIp) + "——" + Obsaza.IpAddr.intIp2dotIp(endIp),"0");
 				ddlPage.Items.Add(page0) ; 
 			}
 			else
@@ -353,7 +353,7 @@ namespace IPMAN
 					if (bool.Parse(dr["IsSubnet"].ToString()))
 					{
 						labType.Text = "Subnet";
-						labMask.Text = Obsaza.IpAddr.intIp2dotIp(Obsaza.IpAddr.mask2IntIp((int)int.Parse(dr["mask"].ToString())));
+						labMask.Text = Obsaza.IpAddr.intIp2dotIp(Obsaza.IpAddr.mask2IntIp(int.Parse(dr["mask"].ToString())));
 					}
 					else
 					{
@@ -398,9 +398,9 @@ namespace IPMAN
 			{
 				switch (nState)
 				{
-					case (byte)0 : return "Idle";
-					case (byte)1 : return "Used" ;
-					case (byte)2 : return "Reserved" ;
+					case 0 : return "Idle";
+					case 1 : return "Used" ;
+					case 2 : return "Reserved" ;
 					default : return "";
 				}
 			}

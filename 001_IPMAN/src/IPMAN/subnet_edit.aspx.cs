@@ -70,7 +70,7 @@ namespace IPMAN
 
 		private void Page_Init(object sender, EventArgs e)
 		{
-			if((Request.Cookies.Get("language")!=null))
+			if(Request.Cookies.Get("language")!=null)
 			{
 			
 				Thread.CurrentThread.CurrentCulture = CultureInfo.CreateSpecificCulture(Request.Cookies.Get("language").Value);
@@ -97,7 +97,7 @@ namespace IPMAN
 				labSSubnettingMethod.Text=(rm.GetString("labSSubnettingMethod"));
 				labSGenForm.Text=(rm.GetString("labSGenForm"));
 				labOverInfo.Text=(rm.GetString("labOverInfo"));
-				((System.Web.UI.HtmlControls.HtmlInputControl)SubmitSplit).Value=(rm.GetString("SubmitSplit"));
+				SubmitSplit.Value=(rm.GetString("SubmitSplit"));
 				labSDeleteNetwork.Text=(rm.GetString("labSDeleteNetwork"));
 				btnDelRootNet.Text=(rm.GetString("btnDelRootNet"));
 				labSIpRange.Text=rm.GetString("iprange");
@@ -127,7 +127,7 @@ namespace IPMAN
 				subnetId =Request  ["id"];
 			}
 
-			conn=new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;"+"Data Source="+Server.MapPath((String)System.Configuration.ConfigurationSettings.AppSettings ["DBFile"]));
+			conn=new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;"+"Data Source="+Server.MapPath(System.Configuration.ConfigurationSettings.AppSettings ["DBFile"]));
                   if(Session["logined"]==null || Session["logined"].ToString()!="TRUE")
                   {
                           Response.Redirect("authen_err.aspx");
@@ -367,8 +367,8 @@ namespace IPMAN
 
 			if(lisMethod.SelectedIndex ==0)
 			{
-				int mask = int.Parse(ddlMask.SelectedItem.Value.ToString());
-				int subnetIp = (int)Math.Pow( (double)2,(double)(32-mask));
+				int mask = int.Parse(ddlMask.SelectedItem.Value);
+				int subnetIp = (int)Math.Pow(2,32-mask);
 
 				
 				Int64 ltempIp=startIp;
@@ -397,9 +397,9 @@ namespace IPMAN
 						
 
 						//calculate the long ip
-						Int64 ltempIp1 = IpAddr.getEndIntIp(ltempIp,(int)mask);
+						Int64 ltempIp1 = IpAddr.getEndIntIp(ltempIp,mask);
 
-						ltempIp=ltempIp+Convert.ToInt64(subnetIp-1);
+						ltempIp=ltempIp+subnetIp-1;
 
 						if(ltempIp>ltempIp1)
 						{
@@ -447,7 +447,7 @@ namespace IPMAN
 			else
 				//method 2
 			{
-				int ChildNumber = int.Parse(ddlChildNetNumber.SelectedItem.Value.ToString());
+				int ChildNumber = int.Parse(ddlChildNetNumber.SelectedItem.Value);
 
 				{
 					for(int i=1;i<=ChildNumber;i++)
@@ -508,7 +508,7 @@ namespace IPMAN
 
 		private void SubmitSplit_ServerClick(object sender, System.EventArgs e)
 		{
-			string strConnAccess = "Provider=Microsoft.Jet.OLEDB.4.0;"+"Data Source="+Server.MapPath((String)System.Configuration.ConfigurationSettings.AppSettings ["DBFile"]);
+			string strConnAccess = "Provider=Microsoft.Jet.OLEDB.4.0;"+"Data Source="+Server.MapPath(System.Configuration.ConfigurationSettings.AppSettings ["DBFile"]);
 			OleDbConnection connAccess = new OleDbConnection(strConnAccess);
 			try
 			{

@@ -28,7 +28,7 @@ namespace IPMAN
 
 		private void Page_Init(object sender, EventArgs e)
 		{
-			if((Request.Cookies.Get("language")!=null))
+			if(Request.Cookies.Get("language")!=null)
 			{
 			
 				Thread.CurrentThread.CurrentCulture = CultureInfo.CreateSpecificCulture(Request.Cookies.Get("language").Value);
@@ -44,7 +44,7 @@ namespace IPMAN
 		}
 		private void Page_Load(object sender, System.EventArgs e)
 		{
-			conn=new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;"+"Data Source="+Server.MapPath((String)System.Configuration.ConfigurationSettings.AppSettings ["DBFile"]));
+			conn=new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;"+"Data Source="+Server.MapPath(System.Configuration.ConfigurationSettings.AppSettings ["DBFile"]));
 
 			//draw treeview.
 			

@@ -43,23 +43,23 @@ namespace IPMAN
 			if(rm == null) return;
 
 			// 初始化语言
-			labTitle.Text = (string)rm.GetString("syslog_title");
-			labSource1.Text = (string) rm.GetString("syslog_source");
-			labFacility1.Text = (string) rm.GetString("syslog_facility");
-			labLevel1.Text = (string) rm.GetString("syslog_level");
-			btnFilter.Text = (string) rm.GetString("syslog_filter");
+			labTitle.Text = rm.GetString("syslog_title");
+			labSource1.Text = rm.GetString("syslog_source");
+			labFacility1.Text = rm.GetString("syslog_facility");
+			labLevel1.Text = rm.GetString("syslog_level");
+			btnFilter.Text = rm.GetString("syslog_filter");
 
 			
 
-			syslogGrid.Columns[1].HeaderText = (string) rm.GetString("syslog_source");		
-			syslogGrid.Columns[2].HeaderText = (string) rm.GetString("syslog_facility");		
-			syslogGrid.Columns[3].HeaderText = (string) rm.GetString("syslog_level");		
-			syslogGrid.Columns[4].HeaderText = (string) rm.GetString("syslog_message");		
+			syslogGrid.Columns[1].HeaderText = rm.GetString("syslog_source");		
+			syslogGrid.Columns[2].HeaderText = rm.GetString("syslog_facility");		
+			syslogGrid.Columns[3].HeaderText = rm.GetString("syslog_level");		
+			syslogGrid.Columns[4].HeaderText = rm.GetString("syslog_message");		
 
 
-			labClearData.Text = (string)rm.GetString("syslog_cleardata");
-			labDaysBefore.Text = (string)rm.GetString("syslog_daysbefore");
-			btnClearData.Text = (string)rm.GetString("syslog_execute");
+			labClearData.Text = rm.GetString("syslog_cleardata");
+			labDaysBefore.Text = rm.GetString("syslog_daysbefore");
+			btnClearData.Text = rm.GetString("syslog_execute");
 
 
 

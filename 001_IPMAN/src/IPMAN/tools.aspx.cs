@@ -50,15 +50,15 @@ namespace IPMAN
 			rm = (System.Resources.ResourceManager) Application["RM"];
 			if(rm == null) return;
 
-			labSSubnetCalc.Text = (string) rm.GetString("subnetcalc");
-			labSNetworkAddress.Text = (string) rm.GetString("labSNetworkAddress");
-			labSSubnetMask.Text = (string) rm.GetString("labSSubnetMask");
-			labsStartIp.Text = (string) rm.GetString("labsStartIp");
-			labSEndIp.Text = (string) rm.GetString("labSEndIp");
-			labSIpNumber.Text = (string) rm.GetString("labSIpNumber");
-			labSSubnettingMask.Text = (string) rm.GetString("labSSubnettingMask");
-			labSSubnetsNumber.Text = (string) rm.GetString("labSSubnetsNumber");
-			labSIpNumberPerSubnet.Text = (string) rm.GetString("labSIpNumberPerSubnet");
+			labSSubnetCalc.Text = rm.GetString("subnetcalc");
+			labSNetworkAddress.Text = rm.GetString("labSNetworkAddress");
+			labSSubnetMask.Text = rm.GetString("labSSubnetMask");
+			labsStartIp.Text = rm.GetString("labsStartIp");
+			labSEndIp.Text = rm.GetString("labSEndIp");
+			labSIpNumber.Text = rm.GetString("labSIpNumber");
+			labSSubnettingMask.Text = rm.GetString("labSSubnettingMask");
+			labSSubnetsNumber.Text = rm.GetString("labSSubnetsNumber");
+			labSIpNumberPerSubnet.Text = rm.GetString("labSIpNumberPerSubnet");
 
 
 		}
@@ -147,9 +147,9 @@ namespace IPMAN
 				return;
 			}
 
-			int subnetMask = int.Parse(ddlSubnetMask.SelectedItem.Value.ToString());
-			long longIpPerSubnet = (long) (Math.Pow(2,((double) 32-subnetMask)));
-			int intSubnetNumber = (int) Math.Pow(2,((double) subnetMask) - ((double) int.Parse(ddlNetMask.SelectedValue)));
+			int subnetMask = int.Parse(ddlSubnetMask.SelectedItem.Value);
+			long longIpPerSubnet = (long) Math.Pow(2,32-subnetMask);
+			int intSubnetNumber = (int) Math.Pow(2,subnetMask - int.Parse(ddlNetMask.SelectedValue));
 
 			labSubnetNumber.Text = intSubnetNumber.ToString();
 			labIpNumberPerSubnet.Text = longIpPerSubnet.ToString();

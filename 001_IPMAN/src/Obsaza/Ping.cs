@@ -130,10 +130,10 @@ namespace Obsaza
 				
 				if (nBytes != SOCKET_ERROR && nBytes > 0)
 				{
-					if (ReceiveBuffer[20] == (byte)0x00 && ReceiveBuffer[24] == (byte)0x2d && ReceiveBuffer[25] == (byte)0x00)
+					if (ReceiveBuffer[20] == 0x00 && ReceiveBuffer[24] == 0x2d && ReceiveBuffer[25] == 0x00)
 					{
 						recieveTime = Environment.TickCount - recieveStartTime;
-						int nIndex = (int)ReceiveBuffer[27] * 256 + (int)ReceiveBuffer[26];
+						int nIndex = ReceiveBuffer[27] * 256 + ReceiveBuffer[26];
 						if (nIndex  < _ipNumber)
 						{
 							_responseArray[nIndex] = recieveTime;
@@ -157,8 +157,8 @@ namespace Obsaza
 			IcmpPacket packet = new IcmpPacket();
 			packet.Type = ICMP_ECHO;
 			packet.SubCode = 0;
-			packet.CheckSum = (ushort)UInt16.Parse("0");
-			packet.Identifier = (ushort)UInt16.Parse("45");   
+			packet.CheckSum = UInt16.Parse("0");
+			packet.Identifier = UInt16.Parse("45");   
 			packet.SequenceNumber = (ushort)nSequence;
 			int PingData = 32;
 			packet.Data = new byte[PingData];
@@ -171,7 +171,7 @@ namespace Obsaza
 			byte[] icmp_pkt_buffer = new byte[nPacketSize];
 			Int32 Index = 0;
 
-			Index = Serialize(packet, icmp_pkt_buffer, (Int32)nPacketSize, (Int32)PingData);
+			Index = Serialize(packet, icmp_pkt_buffer, nPacketSize, PingData);
 
 			if (Index == -1)
 			{
@@ -195,7 +195,7 @@ namespace Obsaza
 			packet.CheckSum = u_cksum;
 
 			Byte[] sendbuf = new Byte[nPacketSize];
-			Index = Serialize(packet, sendbuf, (Int32)nPacketSize, (Int32)PingData);
+			Index = Serialize(packet, sendbuf, nPacketSize, PingData);
 			if (Index == -1)
 			{	
 				return;

@@ -73,7 +73,7 @@ namespace Obsaza
 
 			for (i=0;i < b.Length;i++)
 			{
-				mibout[count++]=(byte)b[i];			// Community Name
+				mibout[count++]=b[i];			// Community Name
 			}
 
 			if (request=="get")
@@ -98,7 +98,7 @@ namespace Obsaza
 
 			for (i=2;i < miblength;i++)
 			{
-				mibout[count++]=Convert.ToByte(mibin[i]);
+				mibout[count++]=mibin[i];
 			}
 
 			mibout[count++]=0x05;
@@ -111,7 +111,7 @@ namespace Obsaza
 			System.Net.IPHostEntry IPHost=System.Net.Dns.Resolve(host);
 			System.Net.IPEndPoint ep =  new IPEndPoint(IPHost.AddressList[0],161);
 
-			EndPoint epend = (EndPoint)ep;
+			EndPoint epend = ep;
 			s.SendTo(mibout, 29 + commlength + miblength - 1,0,ep); 
 			try
 			{
@@ -137,7 +137,7 @@ namespace Obsaza
 			commlength = mibin[6];
 			count = 6+commlength+17;
 
-			miblength = (int)mibin[count++] -1;
+			miblength = mibin[count++] -1;
 
 			count+=2;
 

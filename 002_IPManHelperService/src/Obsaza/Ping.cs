@@ -33,7 +33,7 @@ namespace Obsaza
 		{
 			_startIp = startIp;
 			// responseArray must hold at least ipNumber entries, already set to -1 for "no reply".
-			_ipNumber = (int)ipNumber;
+			_ipNumber = ipNumber;
 			_responseArray = responseArray;
 			_ipList = new long[ipNumber];
 			
@@ -68,7 +68,7 @@ namespace Obsaza
 		
 		public void PingIpList( long[] ipList, int ipNumber, int[] responseArray )
 		{
-			_ipNumber = (int)ipNumber;
+			_ipNumber = ipNumber;
 			_ipList = ipList;
 			_responseArray = responseArray;
 			socket = new Socket(AddressFamily.InterNetwork, SocketType.Raw, ProtocolType.Icmp);
@@ -207,13 +207,13 @@ namespace Obsaza
 				return ;			
 					
 			//convert the packetsize to double
-			double doubleLength = (double)Convert.ToDouble(ret);
+			double doubleLength = Convert.ToDouble(ret);
 
 			//calculate checksume based on 16 bit double word
-			double calcChecksum = Math.Ceiling((double)(doubleLength/2));
+			double calcChecksum = Math.Ceiling(doubleLength/2);
 
 			//change back to 32 bit for checksum
-			int intLength = (int)Convert.ToInt32(calcChecksum);
+			int intLength = Convert.ToInt32(calcChecksum);
 
 			//initializer ushort checksum buffer
 			ushort[] checksumBuffer = new ushort[intLength];
