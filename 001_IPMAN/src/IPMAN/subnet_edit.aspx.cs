@@ -77,38 +77,38 @@ namespace IPMAN
 				Thread.CurrentThread .CurrentUICulture =Thread.CurrentThread.CurrentCulture;
 			}
 			
-			subnetstate1=("The network has been subneted as this:");
-			subnetstate2=("You can only split network having more than 4 IPs.");
-			subnetstate3=("The net is still not subneted,if needed,please subnet it.");
+			subnetstate1="The network has been subneted as this:";
+			subnetstate2="You can only split network having more than 4 IPs.";
+			subnetstate3="The net is still not subneted,if needed,please subnet it.";
 
 			
 			rm=(ResourceManager)Application["RM"];
 			if(rm!=null)
 			{
 				lnkBack.Text="<img src='images/back.gif' border=0>" + rm.GetString("lnkBack");
-				labSScanSubnet.Text=(rm.GetString("labSScanSubnet"));
-				chkGetDns.Text=(rm.GetString("chkGetDns"));
-				btnScan.Text=(rm.GetString("btnScan"));
-				labScan.Text=(rm.GetString("labScan"));
-				labSUpateDescription.Text=(rm.GetString("labSUpateDescription"));
-				btnUpdate.Text=(rm.GetString("update"));
-				labSSubnetting.Text=(rm.GetString("labSSubnetting"));
-				btnDelSubnet.Text=(rm.GetString("btnDelSubnet"));
-				labSSubnettingMethod.Text=(rm.GetString("labSSubnettingMethod"));
-				labSGenForm.Text=(rm.GetString("labSGenForm"));
-				labOverInfo.Text=(rm.GetString("labOverInfo"));
-				SubmitSplit.Value=(rm.GetString("SubmitSplit"));
-				labSDeleteNetwork.Text=(rm.GetString("labSDeleteNetwork"));
-				btnDelRootNet.Text=(rm.GetString("btnDelRootNet"));
+				labSScanSubnet.Text=rm.GetString("labSScanSubnet");
+				chkGetDns.Text=rm.GetString("chkGetDns");
+				btnScan.Text=rm.GetString("btnScan");
+				labScan.Text=rm.GetString("labScan");
+				labSUpateDescription.Text=rm.GetString("labSUpateDescription");
+				btnUpdate.Text=rm.GetString("update");
+				labSSubnetting.Text=rm.GetString("labSSubnetting");
+				btnDelSubnet.Text=rm.GetString("btnDelSubnet");
+				labSSubnettingMethod.Text=rm.GetString("labSSubnettingMethod");
+				labSGenForm.Text=rm.GetString("labSGenForm");
+				labOverInfo.Text=rm.GetString("labOverInfo");
+				SubmitSplit.Value=rm.GetString("SubmitSplit");
+				labSDeleteNetwork.Text=rm.GetString("labSDeleteNetwork");
+				btnDelRootNet.Text=rm.GetString("btnDelRootNet");
 				labSIpRange.Text=rm.GetString("iprange");
-				labSType.Text=(rm.GetString("type"));
+				labSType.Text=rm.GetString("type");
 				labSMask.Text=rm.GetString("mask");
 				labSIpNumber.Text=rm.GetString("ipnumber");
 				labSDescription.Text=rm.GetString("description")+":";
 				labSSubnetsNumber.Text=rm.GetString("labSSubnetsNumber");
-				subnetstate1=(rm.GetString("subnetstate1"));
-				subnetstate2=(rm.GetString("subnetstate2"));
-				subnetstate3=(rm.GetString("subnetstate3"));
+				subnetstate1=rm.GetString("subnetstate1");
+				subnetstate2=rm.GetString("subnetstate2");
+				subnetstate3=rm.GetString("subnetstate3");
 
 				subnetGrid.Columns[0].HeaderText=rm.GetString("startaddress");
 				subnetGrid.Columns[1].HeaderText=rm.GetString("endaddress");
@@ -374,7 +374,7 @@ namespace IPMAN
 				Int64 ltempIp=startIp;
 				if(ltempIp!=0)
 				{
-					pnlNetList.EnableViewState=(false);
+					pnlNetList.EnableViewState=false;
 					int i=1;
 					do
 					{
@@ -388,7 +388,7 @@ namespace IPMAN
 						}
 						TextBox txtFirstIpTemp = new TextBox();
 						txtFirstIpTemp.Text=IpAddr.intIp2dotIp(ltempIp);
-						txtFirstIpTemp.ID=("txtStartIp"+i.ToString());
+						txtFirstIpTemp.ID="txtStartIp"+i.ToString();
 						txtFirstIpTemp.MaxLength=16;
 						txtFirstIpTemp.Columns=16;
 						txtFirstIpTemp.ReadOnly=true;
@@ -414,11 +414,11 @@ namespace IPMAN
 
 						txtSecondIpTemp.Text=IpAddr.intIp2dotIp(ltempIp);
 
-						txtSecondIpTemp.ID=("txtEndIp"+i.ToString());
+						txtSecondIpTemp.ID="txtEndIp"+i.ToString();
 						txtSecondIpTemp.Columns=16;
 						txtSecondIpTemp.MaxLength=16;
 						txtSecondIpTemp.ReadOnly=true;
-						pnlNetList.Controls.Add(txtSecondIpTemp);;
+						pnlNetList.Controls.Add(txtSecondIpTemp);
 
 						if(rm==null)
 						{
@@ -430,7 +430,7 @@ namespace IPMAN
 						}
 
 						TextBox txtDescriptionTemp = new TextBox();
-						txtDescriptionTemp.ID=("txtDescription"+i.ToString());
+						txtDescriptionTemp.ID="txtDescription"+i.ToString();
 						txtDescriptionTemp.MaxLength=49;									
 						pnlNetList.Controls.Add(txtDescriptionTemp);
 						pnlNetList.Controls.Add(new LiteralControl("<BR>"));
@@ -463,7 +463,7 @@ namespace IPMAN
 						TextBox txtFirstIpTemp = new TextBox();
 						txtFirstIpTemp.MaxLength=16;
 						txtFirstIpTemp.Columns=16;						
-						txtFirstIpTemp.ID=("txtStartIp"+i.ToString());
+						txtFirstIpTemp.ID="txtStartIp"+i.ToString();
 						pnlNetList.Controls.Add(txtFirstIpTemp);
 						pnlNetList.Controls.Add(new LiteralControl("&nbsp;-&nbsp;"));
 						
@@ -472,8 +472,8 @@ namespace IPMAN
 						txtSecondIpTemp.Columns=16;
 						
 						txtSecondIpTemp.MaxLength=16;
-						txtSecondIpTemp.ID=("txtEndIp"+i.ToString());
-						pnlNetList.Controls.Add(txtSecondIpTemp);;
+						txtSecondIpTemp.ID="txtEndIp"+i.ToString();
+						pnlNetList.Controls.Add(txtSecondIpTemp);
 
 						if(rm==null)
 						{
@@ -487,7 +487,7 @@ namespace IPMAN
 						TextBox txtDescriptionTemp = new TextBox();
 						txtDescriptionTemp.MaxLength=49;
 
-						txtDescriptionTemp.ID=("txtDescription"+i.ToString());
+						txtDescriptionTemp.ID="txtDescription"+i.ToString();
 						pnlNetList.Controls.Add(txtDescriptionTemp);
 						pnlNetList.Controls.Add(new LiteralControl("<BR>"));
 

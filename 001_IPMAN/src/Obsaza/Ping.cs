@@ -152,7 +152,7 @@ namespace Obsaza
 		private void SendIcmpIp(long ip, int nSequence)
 		{
 			System.Net.EndPoint RemoteEndPoint = new System.Net.IPEndPoint(System.Net.IPAddress.Parse(Obsaza.IpAddr.intIp2dotIp(ip)), 0);
-			int nPacketSize = 0; ; 
+			int nPacketSize = 0;
 
 			IcmpPacket packet = new IcmpPacket();
 			packet.Type = ICMP_ECHO;
