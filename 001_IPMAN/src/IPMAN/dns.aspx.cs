@@ -54,8 +54,7 @@ namespace IPMAN
 
 			try
 			{
-				System.Net.IPHostEntry h = new System.Net.IPHostEntry();
-				h = System.Net.Dns.Resolve(txtHost.Text);
+				System.Net.IPHostEntry h = System.Net.Dns.Resolve(txtHost.Text);
 				System.Text.StringBuilder s = new System.Text.StringBuilder();
 				s.Append("<B>DNS：</b><a href='http://"+h.HostName+"' target=_blank>"+h.HostName+"</a><BR>");
 				s.Append("<b>Alias List:</b><br>");

@@ -254,7 +254,6 @@ namespace IPMAN
 				ipAdapter.Fill(ipSet,"IpInfo");
 
 				StringBuilder strBuilder = new StringBuilder(2048);
-				string tdPic;
 				strBuilder.Append("<table cellspacing='0' cellpadding='1' rules='all' border='1' id='ipGrid' style='width:100%;border-collapse:collapse;'>");
 
 				//Table Header

@@ -205,7 +205,7 @@ namespace Obsaza
 			{
 				try
 				{
-					int write_bytes = socket.SendTo(sendbuf, nPacketSize, 0, RemoteEndPoint);
+					socket.SendTo(sendbuf, nPacketSize, 0, RemoteEndPoint);
 				}
 				catch (Exception)
 				{
@@ -260,7 +260,6 @@ namespace Obsaza
 			int counter = 0;
 			while (size > 0)
 			{
-				UInt16 val = buffer[counter];
 				cksum += Convert.ToInt32(buffer[counter]);
 				counter +=1;
 				size --;

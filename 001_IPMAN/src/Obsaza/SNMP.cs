@@ -26,13 +26,12 @@ namespace Obsaza
 		{
 			byte[] mibout = new byte[1024];
 			byte[] mibin = new byte[1024];
-			int commlength, miblength, lengthloc, i, j;
+			int commlength, miblength, i, j;
 			int length;
 
 			commlength = community.Length;
 
-			string mib=mibstring;
-			string[] mib_array = mib.Split('.');
+			string[] mib_array = mibstring.Split('.');
 			miblength = mib_array.Length;
 
 
@@ -130,7 +129,7 @@ namespace Obsaza
 		{
 			string mib = "1.3";
 			int commlength,miblength;
-			int count,i,mib_len;
+			int count,i;
 			int temp;
 
 
@@ -161,9 +160,7 @@ namespace Obsaza
 			int count,miblength,commlength,length;
 			string result;
 
-			byte[] mibin = new byte[1024];
-
-			mibin=get(request,host,community,mibstring);
+			byte[] mibin=get(request,host,community,mibstring);
 			if(mibin[0]==0xff)
 				return null;
 
@@ -177,7 +174,6 @@ namespace Obsaza
 			count += mibin[count];
 			count++;
 			count++;
-			Convert.ToInt16(mibin[count]);
 			count += mibin[count];
 			count++;	//0x04
 			count++;

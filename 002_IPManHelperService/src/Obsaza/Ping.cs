@@ -103,8 +103,6 @@ namespace Obsaza
 		}
 		void RecvIcmpSubnet( )
 		{
-			int bytes = 0;
-
 			int RespTime = -1;
 
 			int StartT = 0;
