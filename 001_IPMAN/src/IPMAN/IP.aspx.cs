@@ -134,7 +134,7 @@ namespace IPMAN
 			}
 		}
 
-		private void FillChildSubnetNode(long nPID,TreeView tree,TreeNode tnParentNode,DataView subnetViewe)
+		private void FillChildSubnetNode(long nPID,TreeView tree,TreeNode tnParentNode,DataView subnetView)
 		{
 			
 			subnetView.RowFilter="[PID] = "+nPID.ToString();

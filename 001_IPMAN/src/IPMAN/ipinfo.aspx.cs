@@ -204,65 +204,65 @@ namespace IPMAN
 			if(dr.Read())
 			{
 				dr.Close();
-				OleDbCommand cms1 = new OleDbCommand("Update ipinfo set [state]=@state,[dns]=@dns,[mac]=@mac,[description]=@description,[user]=@user,location=@location,phone=@phone,email=@email,ConnectingDevice=@ConnectingDevice,DeviceType=@DeviceType,cpu=@cpu,mem=@mem,harddisk=@harddisk,cd=@cd,monitor=@monitor,NetworkInterface=@NetworkInterface,os=@os where ip=@ip",conn);
-				cms1.Parameters.Add("@state",ddlState.SelectedValue);
-				cms1.Parameters.Add("@dns",txtDns.Text);
-				cms1.Parameters.Add("@mac",txtMac.Text);
-				cms1.Parameters.Add("@description",txtDescription.Text);
-				cms1.Parameters.Add("@user",txtUser.Text);
+				OleDbCommand cmdUpdate = new OleDbCommand("Update ipinfo set [state]=@state,[dns]=@dns,[mac]=@mac,[description]=@description,[user]=@user,location=@location,phone=@phone,email=@email,ConnectingDevice=@ConnectingDevice,DeviceType=@DeviceType,cpu=@cpu,mem=@mem,harddisk=@harddisk,cd=@cd,monitor=@monitor,NetworkInterface=@NetworkInterface,os=@os where ip=@ip",conn);
+				cmdUpdate.Parameters.Add("@state",ddlState.SelectedValue);
+				cmdUpdate.Parameters.Add("@dns",txtDns.Text);
+				cmdUpdate.Parameters.Add("@mac",txtMac.Text);
+				cmdUpdate.Parameters.Add("@description",txtDescription.Text);
+				cmdUpdate.Parameters.Add("@user",txtUser.Text);
 				
-				cms1.Parameters.Add("@location",txtLocation.Text);
-				cms1.Parameters.Add("@phone",txtPhone.Text);
-				cms1.Parameters.Add("@email",txtEMail.Text);
-				cms1.Parameters.Add("@ConnectingDevice",txtConnectingDevice.Text);
-				cms1.Parameters.Add("@DeviceType",txtDeviceType.Text);
-				cms1.Parameters.Add("@cpu",txtCPU.Text);
-				cms1.Parameters.Add("@mem",txtMEM.Text);
-				cms1.Parameters.Add("@harddisk",txtHardDisk.Text);
-				cms1.Parameters.Add("@cd",txtCD.Text);
-				cms1.Parameters.Add("@monitor",txtMonitor.Text);
-				cms1.Parameters.Add("@NetworkInterface",txtNetworkInterface.Text);
-				cms1.Parameters.Add("@os",txtOS.Text);
-				cms1.Parameters.Add("@ip",ip == null ? "" : ip);
+				cmdUpdate.Parameters.Add("@location",txtLocation.Text);
+				cmdUpdate.Parameters.Add("@phone",txtPhone.Text);
+				cmdUpdate.Parameters.Add("@email",txtEMail.Text);
+				cmdUpdate.Parameters.Add("@ConnectingDevice",txtConnectingDevice.Text);
+				cmdUpdate.Parameters.Add("@DeviceType",txtDeviceType.Text);
+				cmdUpdate.Parameters.Add("@cpu",txtCPU.Text);
+				cmdUpdate.Parameters.Add("@mem",txtMEM.Text);
+				cmdUpdate.Parameters.Add("@harddisk",txtHardDisk.Text);
+				cmdUpdate.Parameters.Add("@cd",txtCD.Text);
+				cmdUpdate.Parameters.Add("@monitor",txtMonitor.Text);
+				cmdUpdate.Parameters.Add("@NetworkInterface",txtNetworkInterface.Text);
+				cmdUpdate.Parameters.Add("@os",txtOS.Text);
+				cmdUpdate.Parameters.Add("@ip",ip == null ? "" : ip);
 				try
 				{
-					cms1.ExecuteNonQuery();
+					cmdUpdate.ExecuteNonQuery();
 				}
 				catch(Exception e2)
 				{
-					output.Text = e2.Message + cms1.CommandText;
+					output.Text = e2.Message + cmdUpdate.CommandText;
 				}
 			}
 			else
 			{
 				dr.Close();
-				OleDbCommand cms1 = new OleDbCommand("insert into ipinfo (ip,[state],[dns],[mac],[description],[user],location,phone,email,ConnectingDevice,DeviceType,cpu,mem,harddisk,cd,monitor,NetworkInterface,os) values(@ip,@state,@dns,@mac,@description,@user,@location,@phone,@email,@ConnectingDevice,@DeviceType,@cpu,@mem,@harddisk,@cd,@monitor,@NetworkInterface,@os)",conn);
-				cms1.Parameters.Add("@ip",ip);
-				cms1.Parameters.Add("@state",ddlState.SelectedValue);
-				cms1.Parameters.Add("@dns",txtDns.Text);
-				cms1.Parameters.Add("@mac",txtMac.Text);
-				cms1.Parameters.Add("@description",txtDescription.Text);
-				cms1.Parameters.Add("@user",txtUser.Text);
+				OleDbCommand cmdInsert = new OleDbCommand("insert into ipinfo (ip,[state],[dns],[mac],[description],[user],location,phone,email,ConnectingDevice,DeviceType,cpu,mem,harddisk,cd,monitor,NetworkInterface,os) values(@ip,@state,@dns,@mac,@description,@user,@location,@phone,@email,@ConnectingDevice,@DeviceType,@cpu,@mem,@harddisk,@cd,@monitor,@NetworkInterface,@os)",conn);
+				cmdInsert.Parameters.Add("@ip",ip);
+				cmdInsert.Parameters.Add("@state",ddlState.SelectedValue);
+				cmdInsert.Parameters.Add("@dns",txtDns.Text);
+				cmdInsert.Parameters.Add("@mac",txtMac.Text);
+				cmdInsert.Parameters.Add("@description",txtDescription.Text);
+				cmdInsert.Parameters.Add("@user",txtUser.Text);
 				
-				cms1.Parameters.Add("@location",txtLocation.Text);
-				cms1.Parameters.Add("@phone",txtPhone.Text);
-				cms1.Parameters.Add("@email",txtEMail.Text);
-				cms1.Parameters.Add("@ConnectingDevice",txtConnectingDevice.Text);
-				cms1.Parameters.Add("@DeviceType",txtDeviceType.Text);
-				cms1.Parameters.Add("@cpu",txtCPU.Text);
-				cms1.Parameters.Add("@mem",txtMEM.Text);
-				cms1.Parameters.Add("@harddisk",txtHardDisk.Text);
-				cms1.Parameters.Add("@cd",txtCD.Text);
-				cms1.Parameters.Add("@monitor",txtMonitor.Text);
-				cms1.Parameters.Add("@NetworkInterface",txtNetworkInterface.Text);
-				cms1.Parameters.Add("@os",txtOS.Text);
+				cmdInsert.Parameters.Add("@location",txtLocation.Text);
+				cmdInsert.Parameters.Add("@phone",txtPhone.Text);
+				cmdInsert.Parameters.Add("@email",txtEMail.Text);
+				cmdInsert.Parameters.Add("@ConnectingDevice",txtConnectingDevice.Text);
+				cmdInsert.Parameters.Add("@DeviceType",txtDeviceType.Text);
+				cmdInsert.Parameters.Add("@cpu",txtCPU.Text);
+				cmdInsert.Parameters.Add("@mem",txtMEM.Text);
+				cmdInsert.Parameters.Add("@harddisk",txtHardDisk.Text);
+				cmdInsert.Parameters.Add("@cd",txtCD.Text);
+				cmdInsert.Parameters.Add("@monitor",txtMonitor.Text);
+				cmdInsert.Parameters.Add("@NetworkInterface",txtNetworkInterface.Text);
+				cmdInsert.Parameters.Add("@os",txtOS.Text);
 				try
 				{
-					cms1.ExecuteNonQuery();
+					cmdInsert.ExecuteNonQuery();
 				}
 				catch(Exception e2)
 				{
-					output.Text = e2.Message + cms1.CommandText;
+					output.Text = e2.Message + cmdInsert.CommandText;
 				}
 			}
 			conn.Close();

@@ -175,8 +175,8 @@ namespace IPMAN
 			int pagenumber = firstItem/ipBlock;
 			
 			long ipnumber=endIp-startIp+1;
-			int maxNumIp = (int)((ipnumber+nPageSize-1)/nPageSize);
-			int maxpagenumber = maxNumIp/ipBlock + 1 ;
+			int pageCount = (int)((ipnumber+nPageSize-1)/nPageSize);
+			int maxpagenumber = pageCount/ipBlock + 1 ;
 
 			ListItem firstPage;
 			if (pagenumber>0)
@@ -187,7 +187,7 @@ namespace IPMAN
 
 			int j=0;
 
-			if (maxNumIp==0)
+			if (pageCount==0)
 			{
 				ListItem page0 = new ListItem(Obsaza.IpAddr.intIp2dotIp(startIp) + "——" + Obsaza.IpAddr.intIp2dotIp(endIp),"0");
 				ddlPage.Items.Add(page0) ; 
@@ -195,7 +195,7 @@ namespace IPMAN
 			else
 			{
 				j=pagenumber*ipBlock;
-				for (;j<maxNumIp && j<(pagenumber+1)*ipBlock;j++)
+				for (;j<pageCount && j<(pagenumber+1)*ipBlock;j++)
 				{
 					long jEndIp=startIp+(j+1)*nPageSize-1;
 					if (jEndIp>endIp)
@@ -207,7 +207,7 @@ namespace IPMAN
 				}
 			}
 
-			if (j < maxNumIp)
+			if (j < pageCount)
 			{
 				ListItem nextpage;
 				nextpage=new ListItem("—→→—   [" + (pagenumber+2).ToString() + "/"+maxpagenumber.ToString()+"]",j.ToString() ) ; 

@@ -57,8 +57,8 @@ namespace Obsaza
 				{
 					if(hostState[i] >= 0)
 					{
-						OleDbCommand cms2 = new OleDbCommand("update ipinfo set state=1 where ip='" + (_startIp + i).ToString() + "'",_conn);
-						cms2.ExecuteNonQuery();
+						OleDbCommand cmd2 = new OleDbCommand("update ipinfo set state=1 where ip='" + (_startIp + i).ToString() + "'",_conn);
+						cmd2.ExecuteNonQuery();
 					}
 				}
 				return;

@@ -54,10 +54,10 @@ namespace IPManHelperService
 		
 		public void Process()
 		{
-			Thread thd2 = new Thread( new ThreadStart( this.Recv ) );
+			Thread threadRecv = new Thread( new ThreadStart( this.Recv ) );
 			// A client that stays connected does not keep the stopped service running.
-			thd2.IsBackground = true;
-			thd2.Start();
+			threadRecv.IsBackground = true;
+			threadRecv.Start();
 		}
 		private Socket soTcp = null;
 		private Syslogger	_parent = null;
@@ -83,11 +83,11 @@ namespace IPManHelperService
 			log = new EventLog("Syslogger", ".", "IpManHelperService");
 			try
 			{
-				udpSyslogThread = new Thread( new ThreadStart( StartReceiveFrom2 ) );
+				udpSyslogThread = new Thread( new ThreadStart( StartReceiveFrom ) );
 				// Background threads do not keep the process alive once the service stops.
 				udpSyslogThread.IsBackground = true;
 				
-				tcpSyslogThread = new Thread( new ThreadStart( StartListen2 ) );
+				tcpSyslogThread = new Thread( new ThreadStart( StartListen ) );
 				tcpSyslogThread.IsBackground = true;
 			}
 			catch( Exception  exp )
@@ -116,7 +116,7 @@ namespace IPManHelperService
 			udpSyslogThread.Abort();
 			tcpSyslogThread.Abort();
 		}
-		public void StartListen2()
+		public void StartListen()
 		{
 			IPHostEntry iphostentFrom;
 			try
@@ -152,7 +152,7 @@ namespace IPManHelperService
 		}
 		
 		
-		public void StartReceiveFrom2()
+		public void StartReceiveFrom()
 		{
 			try
 			{
