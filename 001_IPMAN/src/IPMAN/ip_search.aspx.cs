@@ -96,29 +96,29 @@ namespace IPMAN
 
 			StringBuilder sql=new StringBuilder(400);
 
-			sql.Append("SELECT * from " + " " + " ipinfo " + " " + "where");
-			sql.Append(" " + "mac like ? ");
-			sql.Append(" or " + "dns like ? ");
-			sql.Append(" or " + "description like ? ");
-			sql.Append(" or " + "user like ? ");
-			sql.Append(" or " + "location like ? ");
-			sql.Append(" or " + "phone like ? ");
-			sql.Append(" or " + "email like ? ");
-			sql.Append(" or " + "ConnectingDevice like ? ");
-			sql.Append(" or " + "cpu like ? ");
-			sql.Append(" or " + "mem like ? ");
-			sql.Append(" or " + "harddisk like ? ");
-			sql.Append(" or " + "cd like ? ");
-			sql.Append(" or " + "monitor like ? ");
-			sql.Append(" or " + "NetworkInterface like ? ");
-			sql.Append(" or " + "os like ? ");
+			sql.Append("SELECT * from ipinfo where");
+			sql.Append(" mac like ? ");
+			sql.Append(" or dns like ? ");
+			sql.Append(" or description like ? ");
+			sql.Append(" or user like ? ");
+			sql.Append(" or location like ? ");
+			sql.Append(" or phone like ? ");
+			sql.Append(" or email like ? ");
+			sql.Append(" or ConnectingDevice like ? ");
+			sql.Append(" or cpu like ? ");
+			sql.Append(" or mem like ? ");
+			sql.Append(" or harddisk like ? ");
+			sql.Append(" or cd like ? ");
+			sql.Append(" or monitor like ? ");
+			sql.Append(" or NetworkInterface like ? ");
+			sql.Append(" or os like ? ");
 
 			bool isDotIp=false;
 
 			
 			if(Obsaza.IpAddr.IsValidDotIp(strKeyWord))
 			{
-				sql.Append(" or " + "ip=" + Obsaza.IpAddr.dotIp2intIp(strKeyWord).ToString());
+				sql.Append(" or ip=" + Obsaza.IpAddr.dotIp2intIp(strKeyWord).ToString());
 				isDotIp=true;
 			}
 			
