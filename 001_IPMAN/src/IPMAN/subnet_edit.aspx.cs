@@ -325,12 +325,12 @@ namespace IPMAN
 
 		protected void BindDataSubnetGrid()
 		{
-			//step 1. create Data Set
+			//create Data Set
 			OleDbDataAdapter myCommand = new OleDbDataAdapter("Select * from subnet where pid=?",conn);
 			myCommand.SelectCommand.Parameters.Add("@pid", subnetId);
 			DataSet myDataSet = new DataSet();
 			myCommand.Fill(myDataSet, "subnet");
-			//step 3. Assign DataSource to DataGrid and DataBind
+			//Assign DataSource to DataGrid and DataBind
 			subnetGrid.DataSource =myDataSet.Tables["subnet"].DefaultView;
 			subnetGrid.DataBind();
 			if (subnetGrid.Items.Count>0)
