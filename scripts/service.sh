@@ -3,7 +3,7 @@
 # port 514 and opens raw ICMP sockets), against the web application's database file.
 set -e
 cd "$(dirname "$0")/.."
-dotnet build --disable-build-servers -nologo -v q 002_IPManHelperService/src/IPManHelperService/IPManHelperService.csproj
-[ -f 001_IPMAN/src/db/ipman.db ] || sqlite3 001_IPMAN/src/db/ipman.db < 001_IPMAN/src/db/ipman.sql
+dotnet build --disable-build-servers -nologo -v q IPManHelperService/src/IPManHelperService/IPManHelperService.csproj
+[ -f IPMAN/src/db/ipman.db ] || sqlite3 IPMAN/src/db/ipman.db < IPMAN/src/db/ipman.sql
 exec mono-service --no-daemon -d:"$PWD" -l:"${TMPDIR:-/tmp}/IPManHelperService.lock" \
-	002_IPManHelperService/src/IPManHelperService/bin/Debug/net48/IPManHelperService.exe
+	IPManHelperService/src/IPManHelperService/bin/Debug/net48/IPManHelperService.exe

@@ -1,13 +1,13 @@
 #!/bin/bash
 # Serves the IPMAN web application: builds it, creates its database from db/ipman.sql when missing,
 # and runs fastcgi-mono-server4 behind nginx on 127.0.0.1 until stopped.
-# SITE_DIR (default 001_IPMAN/src), WEB_PORT (default 8080) and FCGI_PORT (default 9000) may be set.
+# SITE_DIR (default IPMAN/src), WEB_PORT (default 8080) and FCGI_PORT (default 9000) may be set.
 set -e
 cd "$(dirname "$0")/.."
-SITE=$(realpath "${SITE_DIR:-001_IPMAN/src}")
+SITE=$(realpath "${SITE_DIR:-IPMAN/src}")
 PORT=${WEB_PORT:-8080}
 FCGI=${FCGI_PORT:-9000}
-[ -n "$SITE_DIR" ] || dotnet build --disable-build-servers -nologo -v q 001_IPMAN/src/IPMAN/IPMAN.csproj
+[ -n "$SITE_DIR" ] || dotnet build --disable-build-servers -nologo -v q IPMAN/src/IPMAN/IPMAN.csproj
 [ -f "$SITE/db/ipman.db" ] || sqlite3 "$SITE/db/ipman.db" < "$SITE/db/ipman.sql"
 RUN=$(mktemp -d)
 cat > "$RUN/nginx.conf" <<EOF

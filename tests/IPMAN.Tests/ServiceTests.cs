@@ -22,7 +22,7 @@ namespace IPMAN.Tests
 		{
 			foreach(string file in Directory.GetFiles(Path.GetDirectoryName(DbFile), "service-test.db*"))
 				File.Delete(file);
-			Process.Start("sh", "-c \"sqlite3 '" + DbFile + "' < '" + Path.Combine(SiteFixture.Repo(), "001_IPMAN/src/db/ipman.sql") + "'\"").WaitForExit();
+			Process.Start("sh", "-c \"sqlite3 '" + DbFile + "' < '" + Path.Combine(SiteFixture.Repo(), "IPMAN/src/db/ipman.sql") + "'\"").WaitForExit();
 			Call("OnStart", new object[] { new string[0] });
 		}
 
@@ -98,7 +98,7 @@ namespace IPMAN.Tests
 		[Fact]
 		public void StartsUnderMonoServiceStoresLoggerMessageAndStops()
 		{
-			string repo = SiteFixture.Repo(), db = Path.Combine(repo, "001_IPMAN/src/db/ipman.db");
+			string repo = SiteFixture.Repo(), db = Path.Combine(repo, "IPMAN/src/db/ipman.db");
 			string message = "service test " + Guid.NewGuid().ToString("N");
 			Process service = Process.Start(new ProcessStartInfo("bash", Path.Combine(repo, "scripts/service.sh")) { UseShellExecute = false });
 			TcpClient connected = new TcpClient();

@@ -12,7 +12,7 @@ using Xunit;
 namespace IPMAN.Tests
 {
 	/// <summary>
-	/// A fresh copy of the site (001_IPMAN/src) started by scripts/web.sh as users start it, with the
+	/// A fresh copy of the site (IPMAN/src) started by scripts/web.sh as users start it, with the
 	/// test-only BehindLicenceModule registered in the copy's Web.config alone.
 	/// </summary>
 	public class SiteFixture : IDisposable
@@ -31,7 +31,7 @@ namespace IPMAN.Tests
 
 		public SiteFixture()
 		{
-			string src = Path.Combine(Repo(), "001_IPMAN/src");
+			string src = Path.Combine(Repo(), "IPMAN/src");
 			foreach(string file in Directory.GetFiles(src, "*", SearchOption.AllDirectories))
 			{
 				string rel = file.Substring(src.Length + 1);
